@@ -1,0 +1,19 @@
+using CommandLine;
+
+namespace ARPTray
+{
+    /// <summary>
+    /// Command-line switches. Each is false unless given, so "-e" or "--exit" sets ExitOption.
+    /// </summary>
+    class Options
+    {
+        [Option('e', "exit", DefaultValue = false)]
+        public bool ExitOption { get; set; }
+
+        [Option('f', "first_run", DefaultValue = false)]
+        public bool FirstRunOption { get; set; }
+
+        [Option('r', "RelaunchedWithoutElevatedPrivileges", DefaultValue = false)]
+        public bool RelaunchedWithoutElevatedPrivilegesOption { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using GalaSoft.MvvmLight.Messaging;
+using System.Windows;
+using System.IO;
+using GalaSoft.MvvmLight.CommandWpf;
+using BackupClient.Service;
+using Utils.Log;
+
+namespace BackupClient.ViewModel
+{
+    /// <summary>
+    /// Folder is zero and is therefore the default selection type.
+    /// </summary>
+    public enum BackupSelectionType
+    {
+        Folder,
+        File
+    }
+}

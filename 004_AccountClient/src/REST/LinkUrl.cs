@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace AccountClient.REST
+{
+    internal class LinkUrl
+    {
+        [JsonProperty(PropertyName = "link")]
+        public string Link;
+    }
+}

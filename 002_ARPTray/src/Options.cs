@@ -7,13 +7,13 @@ namespace ARPTray
     /// </summary>
     class Options
     {
-        [Option('e', "exit", DefaultValue = false)]
+        [Option('e', "exit", Default = false)]
         public bool ExitOption { get; set; }
 
-        [Option('f', "first_run", DefaultValue = false)]
+        [Option('f', "first_run", Default = false)]
         public bool FirstRunOption { get; set; }
 
-        [Option('r', "RelaunchedWithoutElevatedPrivileges", DefaultValue = false)]
+        [Option('r', "RelaunchedWithoutElevatedPrivileges", Default = false)]
         public bool RelaunchedWithoutElevatedPrivilegesOption { get; set; }
     }
 }

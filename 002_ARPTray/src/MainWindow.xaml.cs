@@ -39,10 +39,10 @@ namespace ARPTray
             var apViewModel = SimpleIoc.Default.GetInstance<IActiveProtectionViewModel>();
             apViewModel.PropertyChanged += (sender, args) =>
             {
-                // Any protection state other than Unregistered sends the window back to the
+                // Any protection state other than NotDefined sends the window back to the
                 // overview.
                 if (args.PropertyName == "State" &&
-                    apViewModel.State != ActiveProtectionClient.ViewModel.ActiveProtectionState.Unregistered)
+                    apViewModel.State != ActiveProtectionClient.ViewModel.ActiveProtectionState.NotDefined)
                 {
                     SimpleIoc.Default.GetInstance<IMainWindowModel>().MainPageNavigateCommand.Execute(null);
                 }

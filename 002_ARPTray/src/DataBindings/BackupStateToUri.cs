@@ -19,11 +19,11 @@ namespace ARPTray.DataBindings
             // panel; any BackupState not listed falls to the empty panel.
             if (o is BackupState b) {
                 switch (b) {
-                    case BackupState.InProgress:
+                    case BackupState.Progress:
                         return new MainWindowBackupProgress();
                     case BackupState.Completed:
                         return new MainWindowBackupCompleted();
-                    case BackupState.CompletedWithoutChanges:
+                    case BackupState.CompletedEmpty:
                         return new MainWindowBackupCompletedEmpty();
                     case BackupState.Loading:
                         return new MainWindowBackupLoading();

@@ -25,28 +25,28 @@ namespace ARPTray.DesignData
                 new AffectedFileViewModel(new AffectedFile { Path = @"C:\Users\Documents\work\my_data.fib" ,
                                                     Status = RestoreStatus.Failed}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\Documents\work\exterior.fib" ,
-                                                    Status = RestoreStatus.NoVersionToRecover}),
+                                                    Status = RestoreStatus.Failed}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\interior.fib" ,
-                                                    Status = RestoreStatus.HasNewFileNameAfterRestore}),
+                                                    Status = RestoreStatus.Succeeded}),
 
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\Documents\work\exterior_24_11_2015.fib" ,
                                                     Status = RestoreStatus.Failed}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\exterior_24_11_2015.fib" ,
-                                                    Status = RestoreStatus.None}),
+                                                    Status = RestoreStatus.NotStarted}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\my_data.fib" ,
-                                                    Status = RestoreStatus.None}),
+                                                    Status = RestoreStatus.NotStarted}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\Documents\work\exterior_24_11_2015.fib" ,
-                                                    Status = RestoreStatus.None}),
+                                                    Status = RestoreStatus.NotStarted}),
                 new AffectedFileViewModel(new AffectedFile {Path = @"C:\Users\Documents\work\exterior_24_11_2015.fib" ,
-                                                    Status = RestoreStatus.None}),
+                                                    Status = RestoreStatus.NotStarted}),
             };
         /// <summary>
         /// Fixed count, kept apart from the list above, so it need not match the number of sample
         /// entries.
         /// </summary>
         public int SuccesfullyRecoveredCount { get; } = 5;
-        public AlertState State { get; } = AlertState.Detected;
-        public RecoveryStatus RestoreState { get; } = RecoveryStatus.Finished;
+        public AlertState State { get; } = AlertState.Basic;
+        public RecoveryStatus RestoreState { get; } = RecoveryStatus.Succeded;
         #region Constructors
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ARPTray.DesignData
         public BackupProgressData BackupProgressInfo { get; } = new BackupProgressData
         {
             ProgressPercent = 0,
-            ProgressStage = BackupProgressStage.backup,
+            ProgressStage = BackupProgressStage.BackingUp,
         };
 
         public BackupCompletedData BackupCompleteInfo { get; } = new BackupCompletedData
@@ -50,7 +50,7 @@ namespace ARPTray.DesignData
         #endregion
 
 
-        public BackupState BackupControlState { get; } = BackupState.idle;
+        public BackupState BackupControlState { get; } = BackupState.NotCreated;
 
         /// <summary>
         /// Sizes are byte counts in very different ranges (50 KB up to 100 MB) so chart segments of
@@ -58,12 +58,12 @@ namespace ARPTray.DesignData
         /// </summary>
         public ObservableConcurrentDictionary<MemoryDataType, MemoryDataElement> MemoryData { get; } = new ObservableConcurrentDictionary<MemoryDataType, MemoryDataElement>()
         {
-            { MemoryDataType.images, new MemoryDataElement() { Highlited = false, Size = 1024*100 } },
-            { MemoryDataType.other, new MemoryDataElement() { Highlited = false, Size = 1024*1024*100} },
-            { MemoryDataType.pictures, new MemoryDataElement() { Highlited = true, Size = 1024*200} },
-            {MemoryDataType.currentData, new MemoryDataElement(){Highlited = false, Size = 1024*1024*2} },
-            { MemoryDataType.documents, new MemoryDataElement() { Highlited = false, Size = 1024*50} },
-            { MemoryDataType.videos, new MemoryDataElement() { Highlited = false, Size = 1024*1024*10} }
+            { MemoryDataType.System, new MemoryDataElement() { Highlited = false, Size = 1024*100 } },
+            { MemoryDataType.Other, new MemoryDataElement() { Highlited = false, Size = 1024*1024*100} },
+            { MemoryDataType.Pictures, new MemoryDataElement() { Highlited = true, Size = 1024*200} },
+            {MemoryDataType.Free, new MemoryDataElement(){Highlited = false, Size = 1024*1024*2} },
+            { MemoryDataType.Documents, new MemoryDataElement() { Highlited = false, Size = 1024*50} },
+            { MemoryDataType.Videos, new MemoryDataElement() { Highlited = false, Size = 1024*1024*10} }
         };
         /// <summary>
         /// Sum of every MemoryData size: 102400 + 104857600 + 204800 + 2097152 + 51200 + 10485760 =

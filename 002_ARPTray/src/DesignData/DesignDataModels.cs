@@ -53,9 +53,9 @@ namespace ARPTray.DesignData
     public class AccountViewModel : ViewModelBase, IAccountViewModel
     {
         /// <summary>
-        /// Nominal, so the normal signed-in layout is the one previewed.
+        /// LoggedIn, so the normal signed-in layout is the one previewed.
         /// </summary>
-        public AccountState State { get; } = AccountState.Nominal;
+        public AccountState State { get; } = AccountState.LoggedIn;
 
         /// <summary>
         /// Left null. Views bound to it must cope with no result.
@@ -88,7 +88,7 @@ namespace ARPTray.DesignData
         /// True, so the quota value above is the one presented rather than treated as unset.
         /// </summary>
         public bool QuotaIsDefined { get; } = true;
-        public CloudTypeType CloudType { get; } = CloudTypeType.Cons;
+        public CloudTypeType CloudType { get; } = CloudTypeType.General;
         /// <summary>
         /// True, so the preview shows a returning account and not a first sign-in.
         /// </summary>
@@ -117,9 +117,9 @@ namespace ARPTray.DesignData
         public RelayCommand TurnOffCommand { get; }
 
         /// <summary>
-        /// Nominal together with IsActive = true previews the protected state.
+        /// Enabled together with IsActive = true previews the protected state.
         /// </summary>
-        public ActiveProtectionState State { get; } = ActiveProtectionState.Nominal;
+        public ActiveProtectionState State { get; } = ActiveProtectionState.Enabled;
         public bool IsActive { get; } = true;
         /// <summary>
         /// Left null, as are Alerts and SelfDefenceAlerts below. A view bound to them gets no

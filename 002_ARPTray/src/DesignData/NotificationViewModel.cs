@@ -1,5 +1,4 @@
 using System.Windows;
-using ARPTray.Annotations;
 using ARPTray.ViewModel;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using ActiveProtectionClient.ViewModel;
-using ARPTray.Annotations;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
@@ -39,10 +38,10 @@ namespace ARPTray.DesignData
 
         public ObservableCollection<IProcess> Processes => 
         _processes ?? (_processes = new ObservableCollection<IProcess>() {
-            new Process() { Status = ProcessStatus.Allowed, Path = @"C:\Program Files\Adobe\Adobe Photoshop CS6 (64 Bit)\Photoshop.exe", IsCritical = true, CanBlock = false, CanDelete = true},
+            new Process() { Status = ProcessStatus.Trusted, Path = @"C:\Program Files\Adobe\Adobe Photoshop CS6 (64 Bit)\Photoshop.exe", IsCritical = true, CanBlock = false, CanDelete = true},
             new Process() { Status = ProcessStatus.Blocked, Path = @"C:\Windows(x86)\System32\fakedllhost.exe" },
-            new Process() { Status = ProcessStatus.Allowed, Path = @"C:\Windows\Tempoary Files\FakeOffice\word.exe"},
-            new Process() { Status = ProcessStatus.Any, Path = @"C:\Windows\System32\dllhost.exe" }});
+            new Process() { Status = ProcessStatus.Trusted, Path = @"C:\Windows\Tempoary Files\FakeOffice\word.exe"},
+            new Process() { Status = ProcessStatus.Suspicious, Path = @"C:\Windows\System32\dllhost.exe" }});
 
         /// <summary>
         /// Always true so the list is shown, never the empty-state view.

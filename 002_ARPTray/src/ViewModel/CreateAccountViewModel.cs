@@ -96,13 +96,13 @@ public class CreateAccountViewModel : ViewModelBase, ICreateAccountViewModel
             case AccountResult.Success:
                 Credentials.ClearError();
                 break;
-            case AccountResult.NetworkError:
+            case AccountResult.NoConnection:
                 // Notifications are shown through the dispatcher because the result may be raised
                 // on a thread other than the UI thread.
                 Application.Current.Dispatcher.Invoke(
                     () => _notificationViewModel.ShowNotification(NotificationType.Login, Resources.MessageTray6));
                 break;
-            case AccountResult.AccountExistsError:
+            case AccountResult.AlreadyExists:
                 Application.Current.Dispatcher.Invoke(
                     () => _notificationViewModel.ShowNotification(NotificationType.Login, Resources.AccountExistsError));
                 // SetError marks both the username and the password field with the same message.

@@ -92,7 +92,7 @@ namespace ARPTray.ViewModel
 				case AccountResult.Success:
 					Credentials.ClearError();
 					break;
-				case AccountResult.NetworkError:
+				case AccountResult.NoConnection:
 					Application.Current.Dispatcher.Invoke(
 						() => _notificationViewModel.ShowNotification(NotificationType.Login, Resources.MessageTray5));
 					break;

@@ -95,7 +95,7 @@ namespace ARPTray.ViewModel
                     {
                         switch (message.Type)
                         {
-                            case BackupStateMessageType.BackupStarted:
+                            case BackupStateMessageType.Started:
                                 // Clears the last backup's error text as soon as a new backup
                                 // starts. A stale failure then doesn't stay on screen during the
                                 // run.
@@ -113,7 +113,7 @@ namespace ARPTray.ViewModel
                                 }
 
                                 break;
-                            case BackupStateMessageType.BackupFinished:
+                            case BackupStateMessageType.Finished:
                                 OnBackupFinished();
                                 break;
                         }
@@ -260,7 +260,7 @@ namespace ARPTray.ViewModel
 
         private void OnActiveProtectionStateChanged()
         {
-            if (_apViewModel.State == ActiveProtectionState.Error)
+            if (_apViewModel.State == ActiveProtectionState.Unavailable)
             {
                 // The link target "troubleshoot" is the key that NotificationClickedCommand
                 // matches to open the troubleshoot page.
@@ -462,7 +462,7 @@ namespace ARPTray.ViewModel
                     {
                         // The link opens, then the popup closes, then the window hides, so the
                         // browser is left in front.
-                        this.Account.OpenLinkCommand.Execute(LinkType.DashboardRestoreFromBackup);
+                        this.Account.OpenLinkCommand.Execute(LinkType.Browse);
                         this.AccountPopupOpened = false;
                         this.CloseAppCommand.Execute(null);
                     },
@@ -496,7 +496,7 @@ namespace ARPTray.ViewModel
                                 this.Account.OpenLinkCommand.Execute(LinkType.Buy);
                                 break;
                             case "troubleshoot":
-                                this.Account.OpenLinkCommand.Execute(LinkType.Troubleshoot);
+                                this.Account.OpenLinkCommand.Execute(LinkType.KB);
                                 break;
                         }
                     },
@@ -560,7 +560,7 @@ namespace ARPTray.ViewModel
                     {
                         _navigationService.NavigateTo("ProcessesView");
                     },
-                () => this._apViewModel.State == ActiveProtectionState.On));
+                () => this._apViewModel.State == ActiveProtectionState.Enabled));
 
         public RelayCommand LoginNavigateCommand =>
             _loginNavigateCommand ??

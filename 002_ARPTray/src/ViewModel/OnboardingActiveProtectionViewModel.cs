@@ -24,7 +24,7 @@ namespace ARPTray.ViewModel
         /// Pinned to Active so the tutorial always shows the protected state, whatever the real
         /// service is doing.
         /// </summary>
-        public ActiveProtectionState State => ActiveProtectionState.Active;
+        public ActiveProtectionState State => ActiveProtectionState.Enabled;
 
         /// <summary>
         /// Kept consistent with State, which is always Active here.

@@ -44,7 +44,7 @@ namespace ARPTray.ViewModel
             {
                 return _nextStepTutorialCommand ?? (_nextStepTutorialCommand = new RelayCommand(() =>
                 {
-                    if (CurrentStep < OnboardingStep.Fourth)
+                    if (CurrentStep < OnboardingStep.BackupSelectionStep)
                         ++CurrentStep;
                 }));
             }
@@ -56,7 +56,7 @@ namespace ARPTray.ViewModel
             {
                 return _prevStepTutorialCommand ?? (_prevStepTutorialCommand = new RelayCommand(() =>
                 {
-                    if (CurrentStep > OnboardingStep.First)
+                    if (CurrentStep > OnboardingStep.MainStep)
                         --CurrentStep;
                 }));
             }
@@ -90,6 +90,6 @@ namespace ARPTray.ViewModel
             }
         }
 
-        public uint TotalSteps => (uint)OnboardingStep.Fourth;
+        public uint TotalSteps => (uint)OnboardingStep.BackupSelectionStep;
     }
 }

@@ -1,0 +1,9 @@
+namespace ARPTray.ViewModel
+{
+    public enum NotificationType
+    {
+        Backup,
+        ActiveProtection,
+        Login
+    }
+}

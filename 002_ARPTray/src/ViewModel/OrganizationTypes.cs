@@ -1,0 +1,8 @@
+namespace ARPTray.ViewModel
+{
+    public enum OrganizationTypes
+    {
+        Home,
+        Business
+    }
+}

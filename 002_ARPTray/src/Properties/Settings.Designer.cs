@@ -85,5 +85,15 @@ namespace ARPTray.Properties {
                 return ((bool)(this["IpnPrepublish"]));
             }
         }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1822:MarkMembersAsStatic")]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool UseTestEnvironment {
+            get {
+                return ((bool)(this["UseTestEnvironment"]));
+            }
+        }
     }
 }

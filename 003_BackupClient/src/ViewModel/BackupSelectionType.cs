@@ -3,7 +3,6 @@ using System.Windows;
 using System.IO;
 using GalaSoft.MvvmLight.CommandWpf;
 using BackupClient.Service;
-using Utils.Log;
 
 namespace BackupClient.ViewModel
 {

@@ -386,10 +386,10 @@ namespace ActiveProtectionClient.ViewModel
 
                 _settings = value;
 
-                // Null settings count as NotEnabled.
+                // Null settings count as Disabled.
                 State = _settings != null && _settings.SessionEnabled
                     ? ActiveProtectionState.Enabled
-                    : ActiveProtectionState.NotEnabled;
+                    : ActiveProtectionState.Disabled;
 
                 if(State != ActiveProtectionState.Enabled)
                 {

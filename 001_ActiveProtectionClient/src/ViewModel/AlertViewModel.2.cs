@@ -6,7 +6,6 @@ using Cursor = System.Windows.Input.Cursor;
 using Cursors = System.Windows.Input.Cursors;
 using ActiveProtectionClient.REST;
 using ActiveProtectionClient.Service;
-using ActiveProtectionClient.Misc;
 using ActiveProtectionClient.Properties;
 
 namespace ActiveProtectionClient.ViewModel

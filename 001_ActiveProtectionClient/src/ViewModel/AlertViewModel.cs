@@ -308,7 +308,7 @@ namespace ActiveProtectionClient.ViewModel
 			if (IsAlertDeleted || IsResolveInProgress)
 				return;
 			IsResolveInProgress = true;
-			var resolution = RememberChoice ? AlertActionType.AlwaysRemediate : AlertActionType.Remediate;
+			var resolution = RememberChoice ? AlertActionType.TerminateAndBlackList : AlertActionType.TerminateOnce;
 			try
 			{
 				// State changes only when the service reports success; on a false result or an
@@ -328,7 +328,7 @@ namespace ActiveProtectionClient.ViewModel
 			if (IsAlertDeleted || IsResolveInProgress)
 				return;
 			IsResolveInProgress = true;
-			var resolution = RememberChoice ? AlertActionType.AlwaysAllow : AlertActionType.Allow;
+			var resolution = RememberChoice ? AlertActionType.AllowAndWhiteList : AlertActionType.AllowOnce;
 			try
 			{
 				if (await _client.ResolveAlert(Id, resolution, _cancellationToken.Token))

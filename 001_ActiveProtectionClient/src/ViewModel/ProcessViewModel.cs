@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Cursor = System.Windows.Input.Cursor;
 using Cursors = System.Windows.Input.Cursors;
 using System.Linq;
-using ActiveProtectionClient.Misc;
 using ActiveProtectionClient.REST;
 using ActiveProtectionClient.Service;
 

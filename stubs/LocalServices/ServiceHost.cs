@@ -23,11 +23,14 @@ namespace LocalServices
         private readonly List<IRoutes> _routes = new List<IRoutes>();
         private HttpListener _listener;
 
+        public ProtectionRoutes Protection { get; }
+
         /// <param name="prefix">for example http://localhost:9110/</param>
         /// <param name="options">the command line's name=value pairs, each read by its routes</param>
         public ServiceHost(string prefix, IDictionary<string, string> options)
         {
             _prefix = prefix;
+            _routes.Add(Protection = new ProtectionRoutes(options));
         }
 
         public void Start()

@@ -24,6 +24,7 @@ namespace LocalServices
         private HttpListener _listener;
 
         public BackupRoutes Backup { get; }
+        public ProtectionRoutes Protection { get; }
 
         /// <param name="prefix">for example http://localhost:9110/</param>
         /// <param name="options">the command line's name=value pairs, each read by its routes</param>
@@ -31,6 +32,7 @@ namespace LocalServices
         {
             _prefix = prefix;
             _routes.Add(Backup = new BackupRoutes());
+            _routes.Add(Protection = new ProtectionRoutes(options));
         }
 
         public void Start()

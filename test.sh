@@ -9,7 +9,7 @@ set +e
 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none | tee /tmp/arptray-tests.log
 status=$?
 set -e
-summary=$(grep -E "Total: [0-9]+" /tmp/arptray-tests.log | tail -n 1)
+summary=$(grep -aE "Total: [0-9]+" /tmp/arptray-tests.log | tail -n 1)
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
 errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')

@@ -22,6 +22,7 @@ namespace Tests
                 {
                     if (_services == null)
                     {
+                        AppSettings.Apply();
                         _services = new ServiceHost("http://localhost:9110/", new Dictionary<string, string>());
                         _services.Start();
                     }

@@ -28,7 +28,13 @@ namespace LocalServices
         public ServiceHost(string prefix, IDictionary<string, string> options)
         {
             _prefix = prefix;
+            _routes.Add(Analytics = new AnalyticsRoutes());
+            _routes.Add(Ipn = new IpnRoutes(options));
         }
+
+        public AnalyticsRoutes Analytics { get; }
+
+        public IpnRoutes Ipn { get; }
 
         public void Start()
         {

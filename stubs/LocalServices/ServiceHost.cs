@@ -25,6 +25,8 @@ namespace LocalServices
 
         public BackupRoutes Backup { get; }
         public ProtectionRoutes Protection { get; }
+        public AnalyticsRoutes Analytics { get; }
+        public IpnRoutes Ipn { get; }
 
         /// <param name="prefix">for example http://localhost:9110/</param>
         /// <param name="options">the command line's name=value pairs, each read by its routes</param>
@@ -33,6 +35,8 @@ namespace LocalServices
             _prefix = prefix;
             _routes.Add(Backup = new BackupRoutes());
             _routes.Add(Protection = new ProtectionRoutes(options));
+            _routes.Add(Analytics = new AnalyticsRoutes());
+            _routes.Add(Ipn = new IpnRoutes(options));
         }
 
         public void Start()

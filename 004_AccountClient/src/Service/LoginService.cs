@@ -480,7 +480,7 @@ namespace AccountClient.Service
                 case LinkType.Uninstall:
                     return Redirector.GetUri(WebRedirection.LinkType.Uninstall);
                 case LinkType.Buy:
-                    return await SignLink(Redirector.GetUri(WebRedirection.LinkType.Buy), token);
+                    return await SignLink(Redirector.GetUri(WebRedirection.LinkType.InApp), token);
                 case LinkType.Browse:
                     return await GetSignedAlias(Settings.Default.LinkAliasBrowse, token);
                 case LinkType.ForgotPassword:

@@ -135,7 +135,7 @@ namespace AccountClient.ViewModel
                     catch(Exception e)
                     {
                         Logger.Error($"SignOut command trows: {e.Message}");
-                        State = AccountState.Unavailable;
+                        State = AccountState.Error;
                     }
                 }));
             }
@@ -226,7 +226,7 @@ namespace AccountClient.ViewModel
             {
                 return _loginCommand ?? (_loginCommand = new RelayCommand<LoginParams>(async loginData =>
                 {
-                    State = AccountState.LoginInProgress;
+                    State = AccountState.SigningIn;
                     // Resetting to Success first means a repeat of the same failure still raises a
                     // change notification when the real result is set.
                     LastOperationResult = AccountResult.Success;
@@ -251,6 +251,8 @@ namespace AccountClient.ViewModel
                     result = await _loginService.PartialLogin(login, password, _cancellationToken.Token);
                     if(result == AccountResult.Success)
                     {
+                        // TryFullLogin stops at once unless Username is already this login.
+                        Username = login;
                         // The await only covers starting the retry task, which returns a Task that
                         // is not awaited, so the retries go on after this returns.
                         await Task.Factory.StartNew(
@@ -282,7 +284,7 @@ namespace AccountClient.ViewModel
             {
                 return _createAccountCommand ?? (_createAccountCommand = new RelayCommand<CreateAccountParams>(async data =>
                 {
-                    State = AccountState.CreateAccountInProgress;
+                    State = AccountState.CreatingAccount;
                     LastOperationResult = AccountResult.Success;
                     // Same reset as in LoginCommand, so an unchanged result still notifies the
                     // bindings.
@@ -424,7 +426,7 @@ namespace AccountClient.ViewModel
                         }
                         // While a login or account creation is running, its command sets State
                         // when it finishes, so the poll does not overwrite the in-progress state.
-                        if(State != AccountState.LoginInProgress && State != AccountState.CreateAccountInProgress)
+                        if(State != AccountState.SigningIn && State != AccountState.CreatingAccount)
                         {
                             SetAccountStateByLoginState();
                         }
@@ -435,7 +437,7 @@ namespace AccountClient.ViewModel
                         // A null poll result clears the account fields the same way a logout does,
                         // then marks the account as Unavailable.
                         SetEmptyState();
-                        State = AccountState.Unavailable;
+                        State = AccountState.Error;
                     }
                 });
                 // A pause between long polls stops the loop from spinning when the service answers
@@ -459,10 +461,10 @@ namespace AccountClient.ViewModel
             State = LoginState == REST.LoginState.LoggedIn ? 
                         AccountState.LoggedIn : 
                         LoginState == REST.LoginState.PartiallyLoggedIn ? 
-                            AccountState.PartialLogin : 
-                            AccountState.UserLoggedOut;
+                            AccountState.WaitingForEmailConfirmation : 
+                            AccountState.LoggedOut;
             // HasEverLoggedIn is only ever set to true and is never cleared here.
-            if(State != AccountState.UserLoggedOut)
+            if(State != AccountState.LoggedOut)
             {
                 Settings.Default.HasEverLoggedIn = true;
                 Settings.Default.Save();

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Security;
 using AccountClient.REST;
 using AccountClient.Service;
@@ -31,5 +32,26 @@ namespace AccountClient.ViewModel
         public TimeSpan Delay { get; set; }
         public TimeSpan Timeout { get; set; }
         public int MaxRetryCount { get; set; }
+    }
+
+    public interface IAccountViewModel : INotifyPropertyChanged
+    {
+        AccountState State { get; }
+        AccountResult LastOperationResult { get; }
+
+        RelayCommand LogoutCommand { get; }
+        RelayCommand<LoginParams> LoginCommand { get; }
+        RelayCommand<CreateAccountParams> CreateAccountCommand { get; }
+        RelayCommand<LinkType> OpenLinkCommand { get; }
+        RelayCommand<Uri> OpenAnyLinkCommand { get; }
+        RelayCommand UpdateUsageCommand { get; }
+        RelayCommand UpdateQuotaCommand { get; }
+
+        string Username { get; }
+        ulong Usage { get; }
+        ulong Quota { get; }
+        bool QuotaIsDefined { get; }
+        CloudTypeType CloudType { get; }
+        bool HasEverLoggedIn { get; }
     }
 }

@@ -1,0 +1,16 @@
+namespace AccountClient.REST
+{
+    public enum LoginState
+    {
+        LoggedOut,
+        LoggedIn,
+        PartiallyLoggedIn
+    }
+
+    public enum CloudTypeType
+    {
+        General,
+        Unlimited,
+        Mobile
+    }
+}

@@ -1,0 +1,12 @@
+namespace AccountClient.Service
+{
+    public enum AccountResult
+    {
+        Success,
+        InternalError,
+        BadCredentials,
+        AlreadyExists,
+        NotCreatedYet,
+        NoConnection
+    }
+}

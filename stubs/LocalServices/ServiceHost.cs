@@ -28,7 +28,13 @@ namespace LocalServices
         public ServiceHost(string prefix, IDictionary<string, string> options)
         {
             _prefix = prefix;
+            _routes.Add(CloudSignIn = new CloudSignInRoutes(prefix));
+            _routes.Add(Account = new AccountRoutes(CloudSignIn, () => 0)); // wired to the backup stand-in at merge
         }
+
+        public CloudSignInRoutes CloudSignIn { get; }
+
+        public AccountRoutes Account { get; }
 
         public void Start()
         {

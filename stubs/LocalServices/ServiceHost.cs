@@ -27,6 +27,8 @@ namespace LocalServices
         public ProtectionRoutes Protection { get; }
         public AnalyticsRoutes Analytics { get; }
         public IpnRoutes Ipn { get; }
+        public CloudSignInRoutes CloudSignIn { get; }
+        public AccountRoutes Account { get; }
 
         /// <param name="prefix">for example http://localhost:9110/</param>
         /// <param name="options">the command line's name=value pairs, each read by its routes</param>
@@ -37,6 +39,8 @@ namespace LocalServices
             _routes.Add(Protection = new ProtectionRoutes(options));
             _routes.Add(Analytics = new AnalyticsRoutes());
             _routes.Add(Ipn = new IpnRoutes(options));
+            _routes.Add(CloudSignIn = new CloudSignInRoutes(prefix));
+            _routes.Add(Account = new AccountRoutes(CloudSignIn, () => Backup.SourcesSize));
         }
 
         public void Start()

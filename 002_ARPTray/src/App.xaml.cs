@@ -135,15 +135,15 @@ namespace ARPTray
             var apViewModel = SimpleIoc.Default.GetInstance<IActiveProtectionViewModel>();
 
             var menu = new ContextMenuStrip();
-            menu.Items.Add(Properties.Resources.TrayOpenMainWindow, null, (s, a) => ShowMainWindow());
-            var turnOn = menu.Items.Add(Properties.Resources.TrayTurnOnActiveProtection, null, (s, a) => apViewModel.TurnOnCommand.Execute(null));
-            var turnOff = menu.Items.Add(Properties.Resources.TrayTurnOffActiveProtection, null, (s, a) => apViewModel.TurnOffCommand.Execute(null));
-            menu.Items.Add(Properties.Resources.TrayManageProcessesActiveProtection, null, (s, a) =>
+            menu.Items.Add(ARPTray.Properties.Resources.TrayOpenMainWindow, null, (s, a) => ShowMainWindow());
+            var turnOn = menu.Items.Add(ARPTray.Properties.Resources.TrayTurnOnActiveProtection, null, (s, a) => apViewModel.TurnOnCommand.Execute(null));
+            var turnOff = menu.Items.Add(ARPTray.Properties.Resources.TrayTurnOffActiveProtection, null, (s, a) => apViewModel.TurnOffCommand.Execute(null));
+            menu.Items.Add(ARPTray.Properties.Resources.TrayManageProcessesActiveProtection, null, (s, a) =>
             {
                 ShowMainWindow();
                 SimpleIoc.Default.GetInstance<IMainWindowModel>().ProcessNavigateCommand.Execute(null);
             });
-            menu.Items.Add(Properties.Resources.TrayAboutPopup, null, (s, a) => SimpleIoc.Default.GetInstance<IMainWindowModel>().ShowAboutPopupCommand.Execute(null));
+            menu.Items.Add(ARPTray.Properties.Resources.TrayAboutPopup, null, (s, a) => SimpleIoc.Default.GetInstance<IMainWindowModel>().ShowAboutPopupCommand.Execute(null));
 
             // The on and off items follow the commands, which allow only the switch that changes
             // the state.

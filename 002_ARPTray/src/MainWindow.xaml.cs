@@ -66,7 +66,7 @@ namespace ARPTray
             mainWindowNavService.Initialize(ContentFrame);
             mainWindowNavService.Configure("LoginView", new View.LoginPage());
             mainWindowNavService.Configure("CreateAccountView", new View.CreateAccountPage());
-            mainWindowNavService.Configure("MainView", new View.MainWindow());
+            mainWindowNavService.Configure("MainView", new View.MainPage());
             mainWindowNavService.Configure("ProcessesView", new View.ProcessesPage());
             mainWindowNavService.Configure("BackupSettingsView", new View.BackupSettingsPage());
 

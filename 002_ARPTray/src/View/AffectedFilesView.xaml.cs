@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for AffectedFilesView.xaml
+    /// </summary>
+    public partial class AffectedFilesView
+    {
+        public AffectedFilesView()
+        {
+            InitializeComponent();
+        }
+    }
+}

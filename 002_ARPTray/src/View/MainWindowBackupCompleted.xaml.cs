@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for MainWindowBackupCompleted.xaml
+    /// </summary>
+    public partial class MainWindowBackupCompleted
+    {
+        public MainWindowBackupCompleted()
+        {
+            InitializeComponent();
+        }
+    }
+}

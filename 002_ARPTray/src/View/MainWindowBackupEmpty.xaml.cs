@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for MainWindowBackupEmpty.xaml
+    /// </summary>
+    public partial class MainWindowBackupEmpty
+    {
+        public MainWindowBackupEmpty()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for MainWindowBackupLoading.xaml
+    /// </summary>
+    public partial class MainWindowBackupLoading
+    {
+        public MainWindowBackupLoading()
+        {
+            InitializeComponent();
+        }
+    }
+}

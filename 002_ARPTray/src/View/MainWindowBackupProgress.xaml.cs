@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for MainWindowBackupProgress.xaml
+    /// </summary>
+    public partial class MainWindowBackupProgress
+    {
+        public MainWindowBackupProgress()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ARPTray.View
+{
+    /// <summary>
+    /// Interaction logic for SelfDefenceAlertWindow.xaml
+    /// </summary>
+    public partial class SelfDefenceAlertWindow
+    {
+        public SelfDefenceAlertWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

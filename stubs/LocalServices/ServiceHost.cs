@@ -25,6 +25,10 @@ namespace LocalServices
 
         public BackupRoutes Backup { get; }
         public ProtectionRoutes Protection { get; }
+        public AnalyticsRoutes Analytics { get; }
+        public IpnRoutes Ipn { get; }
+        public CloudSignInRoutes CloudSignIn { get; }
+        public AccountRoutes Account { get; }
 
         /// <param name="prefix">for example http://localhost:9110/</param>
         /// <param name="options">the command line's name=value pairs, each read by its routes</param>
@@ -33,6 +37,10 @@ namespace LocalServices
             _prefix = prefix;
             _routes.Add(Backup = new BackupRoutes());
             _routes.Add(Protection = new ProtectionRoutes(options));
+            _routes.Add(Analytics = new AnalyticsRoutes());
+            _routes.Add(Ipn = new IpnRoutes(options));
+            _routes.Add(CloudSignIn = new CloudSignInRoutes(prefix));
+            _routes.Add(Account = new AccountRoutes(CloudSignIn, () => Backup.SourcesSize));
         }
 
         public void Start()

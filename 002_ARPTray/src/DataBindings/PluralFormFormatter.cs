@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Windows.Data;
 
@@ -16,10 +17,10 @@ namespace ARPTray.DataBindings
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values.Length != 4)
+            if (values.Length < 4)
             {
                 throw new ArgumentOutOfRangeException(
-                    $"Plural form converter should take exactly 4 arguments but has {values.Length}");
+                    $"Plural form converter should take at least 4 arguments but has {values.Length}");
             }
 
             // Before the first real value arrives the bound number may not be an int yet, so
@@ -34,6 +35,9 @@ namespace ARPTray.DataBindings
             var oneFootnote = (string) values[1];
             var fewFootnote = (string) values[2];
             var manyFootnote = (string) values[3];
+            // Values after the footnotes fill {1} and on, e.g. the folder count of the protected
+            // files line.
+            var args = new[] { values[0] }.Concat(values.Skip(4)).ToArray();
 
             // The plural form follows the thread's UI culture and ignores the culture passed in by
             // the binding.
@@ -41,11 +45,11 @@ namespace ARPTray.DataBindings
             {
                 case PluralForm.One:
                     // Each footnote is a format string that takes the number as {0}.
-                    return string.Format(oneFootnote, number);
+                    return string.Format(oneFootnote, args);
                 case PluralForm.Few:
-                    return string.Format(fewFootnote, number);
+                    return string.Format(fewFootnote, args);
                 case PluralForm.Many:
-                    return string.Format(manyFootnote, number);
+                    return string.Format(manyFootnote, args);
                 default:
                     // shouldn't get here
                     throw new ArgumentOutOfRangeException();

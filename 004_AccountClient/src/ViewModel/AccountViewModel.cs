@@ -462,9 +462,9 @@ namespace AccountClient.ViewModel
                         AccountState.LoggedIn : 
                         LoginState == REST.LoginState.PartiallyLoggedIn ? 
                             AccountState.WaitingForEmailConfirmation : 
-                            AccountState.LoggedOut;
+                            AccountState.NotInitialized;
             // HasEverLoggedIn is only ever set to true and is never cleared here.
-            if(State != AccountState.LoggedOut)
+            if(State != AccountState.NotInitialized)
             {
                 Settings.Default.HasEverLoggedIn = true;
                 Settings.Default.Save();

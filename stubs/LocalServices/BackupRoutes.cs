@@ -2,8 +2,8 @@
 // /api/apf/backup/stop). The real service uploads the sources to the vendor's cloud; this stand-in
 // does the local part for real: it keeps the sources, sizes them by walking them on disk, and
 // runs a backup over the following polls (Preparing, then BackingUp with a rising percent, then
-// Completed with the file count, or CompletedEmpty when no file changed since the last run). It
-// uploads nothing.
+// Completed with the file count, or CompletedEmpty when no file changed since the last run; a
+// source that is gone ends the run after Preparing, Completed with an error). It uploads nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,20 +123,20 @@ namespace LocalServices
         /// <summary>
         /// Moves the running backup on by one poll: the first prepares (lists the files), the
         /// next Steps back them up, the one after ends the run. A source that is gone ends it with
-        /// an error.
+        /// an error once the preparing poll has been answered.
         /// </summary>
         private void Step()
         {
             _polls++;
             var missing = _sources.FirstOrDefault(source => !File.Exists(source) && !Directory.Exists(source));
-            if (missing != null)
+            if (_polls == 1)
+            {
+                _running = Files(_sources).ToDictionary(file => file.FullName, file => $"{file.Length}|{file.LastWriteTimeUtc.Ticks}");
+            }
+            else if (missing != null)
             {
                 _lastError = new { category = "sourceNotFound", message = $"The backup source {missing} does not exist." };
                 _state = _finishedState = "Completed";
-            }
-            else if (_polls == 1)
-            {
-                _running = Files(_sources).ToDictionary(file => file.FullName, file => $"{file.Length}|{file.LastWriteTimeUtc.Ticks}");
             }
             else if (_polls <= Steps + 1)
             {

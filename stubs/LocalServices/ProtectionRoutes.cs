@@ -2,12 +2,15 @@
 // machine's processes. It keeps its settings, alerts, restores and process lists in memory. Alerts
 // are raised by RaiseAlert: at start from the JSON array in the file of the option alerts=<path>,
 // or by a test. An alert is the service's alert JSON ("type", "path", ...) with an optional
-// "affectedFiles" array of paths.
+// "affectedFiles" array of paths. While a suspiciousProcess alert is open, its process is on the
+// watched list. The statistics are one sample a second from the start, none while the session is
+// off.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace LocalServices
@@ -35,7 +38,9 @@ namespace LocalServices
             ["backupAccessTrustTimeout"] = 0
         };
         private readonly SortedDictionary<int, RaisedAlert> _alerts = new SortedDictionary<int, RaisedAlert>();
-        private readonly List<Tuple<long, int>> _raised = new List<Tuple<long, int>>();
+        /// <summary>One sample a second: total processes, watched processes, ids of the alerts raised in it.</summary>
+        private readonly List<JObject> _samples = new List<JObject>();
+        private readonly Timer _sampler;
         private readonly Dictionary<string, Dictionary<string, JObject>> _lists = new Dictionary<string, Dictionary<string, JObject>>
         {
             ["white"] = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase),
@@ -46,6 +51,8 @@ namespace LocalServices
 
         public ProtectionRoutes(IDictionary<string, string> options)
         {
+            Sample();
+            _sampler = new Timer(_ => Sample(), null, 1000, 1000);
             if (options.TryGetValue("alerts", out var file))
             {
                 foreach (JObject alert in JArray.Parse(File.ReadAllText(file)))
@@ -55,7 +62,19 @@ namespace LocalServices
             }
         }
 
-        private static long Second(DateTime time) => time.Ticks / TimeSpan.TicksPerSecond;
+        private void Sample()
+        {
+            var total = System.Diagnostics.Process.GetProcesses().Length;
+            lock (_lock)
+            {
+                _samples.Add(new JObject
+                {
+                    ["totalProcesses"] = total,
+                    ["watchedProcesses"] = _lists["watched"].Count,
+                    ["historyBlocked"] = new JArray()
+                });
+            }
+        }
 
         /// <summary>Raises an alert now and returns its id.</summary>
         public int RaiseAlert(JObject alert)
@@ -68,7 +87,12 @@ namespace LocalServices
                 var id = ++_lastId;
                 json["uniqueId"] = id;
                 _alerts[id] = new RaisedAlert { Json = json, Files = files };
-                _raised.Add(Tuple.Create(Second(DateTime.Now), id));
+                ((JArray)_samples.Last()["historyBlocked"]).Add(id);
+                if ((string)json["type"] == "suspiciousProcess")
+                {
+                    Put(json, "watched");
+                }
+
                 return id;
             }
         }
@@ -126,6 +150,7 @@ namespace LocalServices
         {
             if (part == null && method == "DELETE")
             {
+                Unwatch(alert);
                 _alerts.Remove(id);
                 Http.Reply(context, 200);
             }
@@ -136,12 +161,15 @@ namespace LocalServices
                 {
                     case "AllowOnce":
                     case "TerminateOnce":
+                        Unwatch(alert);
                         break;
                     case "AllowAndWhiteList":
-                        Put(alert.Json, "white");
+                        Unwatch(alert);
+                        Put(alert.Json, "white", "black");
                         break;
                     case "TerminateAndBlackList":
-                        Put(alert.Json, "black");
+                        Unwatch(alert);
+                        Put(alert.Json, "black", "white");
                         break;
                     case "RestoreFiles":
                         alert.Restore = "InProgress";
@@ -178,8 +206,8 @@ namespace LocalServices
             }
         }
 
-        /// <summary>An alert's path joins the list with the alert's process fields.</summary>
-        private void Put(JObject alert, string list)
+        /// <summary>An alert's path joins the list with the alert's process fields and leaves the other list.</summary>
+        private void Put(JObject alert, string list, string other = null)
         {
             var path = (string)alert["path"];
             if (path != null)
@@ -191,6 +219,19 @@ namespace LocalServices
                 }
 
                 _lists[list][path] = image;
+                if (other != null)
+                {
+                    _lists[other].Remove(path);
+                }
+            }
+        }
+
+        /// <summary>A suspicious process alert that is resolved or deleted takes its process off the watched list.</summary>
+        private void Unwatch(RaisedAlert alert)
+        {
+            if ((string)alert.Json["type"] == "suspiciousProcess" && alert.Json["path"] != null)
+            {
+                _lists["watched"].Remove((string)alert.Json["path"]);
             }
         }
 
@@ -234,17 +275,10 @@ namespace LocalServices
             return image;
         }
 
-        /// <summary>One sample a second for the last count seconds, the newest last.</summary>
+        /// <summary>The last count samples, the newest last; none while the session is off.</summary>
         private IEnumerable<JObject> Statistics(int count)
         {
-            var now = Second(DateTime.Now);
-            var total = System.Diagnostics.Process.GetProcesses().Length;
-            return Enumerable.Range(0, count).Select(index => now - count + 1 + index).Select(second => new JObject
-            {
-                ["totalProcesses"] = total,
-                ["watchedProcesses"] = _lists["watched"].Count,
-                ["historyBlocked"] = new JArray(_raised.Where(raised => raised.Item1 == second).Select(raised => raised.Item2))
-            }).ToList();
+            return (bool)_settings["sessionEnabled"] ? _samples.Skip(Math.Max(0, _samples.Count - count)).ToList() : new List<JObject>();
         }
     }
 }

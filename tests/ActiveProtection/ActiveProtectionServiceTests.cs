@@ -87,25 +87,28 @@ namespace Tests.ActiveProtection
         }
 
         [Fact]
-        public async Task ResolvingWithAListActionPutsThePathInThatList()
+        public async Task AnOpenSuspiciousAlertIsWatchedAndAListActionMovesItsPathToThatListAlone()
         {
-            var blocked = Raise("suspiciousProcess", "/opt/blocked.exe");
-            var allowed = Raise("suspiciousProcess", "/opt/allowed.exe");
+            const string path = "/opt/moved.exe";
+            var blocked = Raise("suspiciousProcess", path);
+            var allowed = 0;
             try
             {
+                Assert.True((await _client.GetProcessImages(ProcessImageListType.Watched, _none)).Single(image => image.Path == path).Interant);
                 Assert.True(await _client.ResolveAlert(blocked, AlertActionType.TerminateAndBlackList, _none));
-                Assert.True(await _client.ResolveAlert(allowed, AlertActionType.AllowAndWhiteList, _none));
+                Assert.Contains(path, await Paths(ProcessImageListType.Black));
+                Assert.DoesNotContain(path, await Paths(ProcessImageListType.Watched));
 
-                Assert.Contains("/opt/blocked.exe", await Paths(ProcessImageListType.Black));
-                Assert.DoesNotContain("/opt/blocked.exe", await Paths(ProcessImageListType.White));
-                Assert.Contains("/opt/allowed.exe", await Paths(ProcessImageListType.White));
+                allowed = Raise("suspiciousProcess", path);
+                Assert.True(await _client.ResolveAlert(allowed, AlertActionType.AllowAndWhiteList, _none));
+                Assert.Contains(path, await Paths(ProcessImageListType.White));
+                Assert.DoesNotContain(path, await Paths(ProcessImageListType.Black));
             }
             finally
             {
                 await _client.DeleteAlert(blocked, _none);
                 await _client.DeleteAlert(allowed, _none);
-                await _client.RemoveProcessImages(new List<string> { "/opt/blocked.exe" }, ProcessImageListType.Black, _none);
-                await _client.RemoveProcessImages(new List<string> { "/opt/allowed.exe" }, ProcessImageListType.White, _none);
+                await _client.RemoveProcessImages(new List<string> { path }, ProcessImageListType.White, _none);
             }
         }
 
@@ -151,28 +154,29 @@ namespace Tests.ActiveProtection
         }
 
         [Fact]
-        public async Task StatisticsSampleEachSecond()
+        public async Task StatisticsKeepASampleEachSecondAndNoneWhileProtectionIsOff()
         {
-            var paths = new List<string> { "/opt/f.exe", "/opt/g.exe" };
-            await _client.AddProcessImages(paths, ProcessImageListType.Watched, _none);
-            var id = Raise("selfDefense");
+            var id = Raise("suspiciousProcess", "/opt/f.exe");
+            await Task.Delay(1100);
+            Assert.True(await _client.DeleteAlert(id, _none));
+            var watched = (await _client.GetProcessImages(ProcessImageListType.Watched, _none)).Count;
+            var graphs = await _client.GetGraphs(5, _none);
+
+            Assert.InRange(graphs.Count, 2, 5);
+            Assert.All(graphs, sample => Assert.True(sample.TotalProcesses > 0));
+            // The samples taken while the alert was open counted its process.
+            Assert.Contains(graphs, sample => sample.WatchedProcesses == watched + 1);
+            Assert.Single(graphs, sample => sample.AlertIds.Contains(id));
+            Assert.DoesNotContain(id, graphs.Last().AlertIds);
+
             try
             {
-                var watched = (await _client.GetProcessImages(ProcessImageListType.Watched, _none)).Count;
-                var graphs = await _client.GetGraphs(5, _none);
-
-                Assert.Equal(5, graphs.Count);
-                Assert.All(graphs, sample => Assert.Equal(watched, sample.WatchedProcesses));
-                Assert.All(graphs, sample => Assert.True(sample.TotalProcesses > 0));
-                // The alert was raised in the last second or, when a second began since, the one before.
-                var withAlert = graphs.Select((sample, index) => sample.AlertIds.Contains(id) ? index : -1).Where(index => index >= 0).ToList();
-                Assert.Single(withAlert);
-                Assert.True(withAlert[0] >= 3);
+                Assert.True(await _client.SetEnabled(false, _none));
+                Assert.Empty(await _client.GetGraphs(5, _none));
             }
             finally
             {
-                await _client.DeleteAlert(id, _none);
-                await _client.RemoveProcessImages(paths, ProcessImageListType.Watched, _none);
+                await _client.SetEnabled(true, _none);
             }
         }
 

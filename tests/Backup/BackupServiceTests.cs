@@ -125,8 +125,10 @@ namespace Tests.Backup
         {
             File.Delete(_file);
 
-            var last = (await Run()).Last();
+            var answers = await Run();
 
+            Assert.Equal(BackupProgressStage.Preparing, answers.First().Progress.ProgressStage);
+            var last = answers.Last();
             Assert.Equal(BackupState.Completed, last.State);
             Assert.Equal("sourceNotFound", last.LastBackup.LastError.Category);
             Assert.Contains(_file, last.LastBackup.LastError.Message);

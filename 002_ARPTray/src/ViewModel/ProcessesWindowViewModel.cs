@@ -31,7 +31,7 @@ namespace ARPTray.ViewModel
 
                 // The default button is No, so pressing Enter does not protect a critical process
                 // by accident.
-                if (MessageBox.Show(Resources.ManageProcessesConfirmationDescription,
+                if (MessageBox.Show(string.Format(Resources.ManageProcessesConfirmationDescription, name),
                                     string.Format(Resources.ManageProcessesConfirmationTitle, name),
                                     MessageBoxButton.YesNo,
                                     MessageBoxImage.Warning,

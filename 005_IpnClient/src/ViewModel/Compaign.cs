@@ -16,13 +16,16 @@ namespace IpnClient.ViewModel
     {
         private readonly IIpnService _service;
         private readonly bool _dontDelete;
+        private readonly Action _deleted;
         bool _isDeleteCommandInProgress;
         RelayCommand _deleteCommand;
 
-        public Compaign(IIpnService service, bool dontDelete)
+        /// <param name="deleted">runs once the delete on the server has finished</param>
+        public Compaign(IIpnService service, bool dontDelete, Action deleted)
         {
             _service = service;
             _dontDelete = dontDelete;
+            _deleted = deleted;
         }
 
         public ulong Id { get; set; }
@@ -69,6 +72,7 @@ namespace IpnClient.ViewModel
                             // If this throws, the busy flag stays true and the command stays
                             // disabled for this campaign.
                             await _service.DeleteIpn(Id);
+                            _deleted();
                         }
                         IsDeleteCommandInProgress = false;
                     },

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ActiveProtectionClient.REST;
 using ActiveProtectionClient.Service;
+using ActiveProtectionClient.ViewModel;
 using LocalServices;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -151,6 +152,31 @@ namespace Tests.ActiveProtection
             Assert.Equal("e.exe", watched.Single(image => image.Path == "/opt/e.exe").Name);
 
             await _client.RemoveProcessImages(paths, ProcessImageListType.Watched, _none);
+        }
+
+        [Fact]
+        public async Task AProcessRowRaisesCanBlockWhenOnlyItsBlacklistPermissionChanges()
+        {
+            const string path = "/opt/g.exe";
+            await _client.AddProcessImages(new List<string> { path }, ProcessImageListType.White, _none);
+            try
+            {
+                var image = (await _client.GetProcessImages(ProcessImageListType.White, _none)).Single(i => i.Path == path);
+                var process = new Process();
+                process.Set(image, ProcessStatus.Trusted);
+                Assert.True(process.CanBlock);
+
+                var raised = new List<string>();
+                process.PropertyChanged += (sender, args) => raised.Add(args.PropertyName);
+                image.CanBeBlackListed = false;
+                process.Set(image, ProcessStatus.Trusted);
+                Assert.False(process.CanBlock);
+                Assert.Contains(nameof(Process.CanBlock), raised);
+            }
+            finally
+            {
+                await _client.RemoveProcessImages(new List<string> { path }, ProcessImageListType.White, _none);
+            }
         }
 
         [Fact]

@@ -64,6 +64,7 @@ namespace ActiveProtectionClient.ViewModel
 		public override void Cleanup()
 		{
 			_cancellationToken.Cancel();
+			_iconClient.Dispose();
 			base.Cleanup();
 		}
 
@@ -80,21 +81,25 @@ namespace ActiveProtectionClient.ViewModel
 
 				if (iconUrl != null)
 				{
-					var streamSource = await _iconClient.GetStreamAsync(iconUrl);
-					// BitmapImage must be created on the UI thread; OnLoad caching reads the whole
-					// stream during EndInit.
-					Application.Current.Dispatcher.Invoke(() =>
+					using (var streamSource = await _iconClient.GetStreamAsync(iconUrl))
 					{
-						var src = new BitmapImage();
-						// A failed decode or download leaves Icon null, so the view shows no icon.
-						src.DecodeFailed += (sender, args) => Icon = null;
-						src.DownloadFailed += (sender, args) => Icon = null;
-						src.DownloadCompleted += (sender, args) => Icon = src;
-						src.BeginInit();
-						src.StreamSource = streamSource;
-						src.CacheOption = BitmapCacheOption.OnLoad;
-						src.EndInit();
-					});
+						// BitmapImage must be created on the UI thread; OnLoad caching reads the whole
+						// stream during EndInit, which throws when it cannot decode it, so the stream
+						// can be closed afterwards and Icon is set only for a decoded image.
+						Application.Current.Dispatcher.Invoke(() =>
+						{
+							var src = new BitmapImage();
+							// A failed decode or download leaves Icon null, so the view shows no icon.
+							src.DecodeFailed += (sender, args) => Icon = null;
+							src.DownloadFailed += (sender, args) => Icon = null;
+							src.DownloadCompleted += (sender, args) => Icon = src;
+							src.BeginInit();
+							src.StreamSource = streamSource;
+							src.CacheOption = BitmapCacheOption.OnLoad;
+							src.EndInit();
+							Icon = src;
+						});
+					}
 				}
 			}
 			catch (TaskCanceledException tce)

@@ -52,7 +52,14 @@ namespace ActiveProtectionClient.ViewModel
         public bool CanBeBlackListed
         {
             get{ return _canBeBlackListed; }
-            private set { Set(ref _canBeBlackListed, value); }
+            private set
+            {
+                // CanBlock is derived from this flag as well as from Status.
+                if (Set(ref _canBeBlackListed, value))
+                {
+                    RaisePropertyChanged(() => CanBlock);
+                }
+            }
         }
 
         public bool IsCritical
@@ -88,8 +95,8 @@ namespace ActiveProtectionClient.ViewModel
         }
 
         /// <summary>
-        /// Copies a service snapshot; Status is assigned before CanBeBlackListed, so CanBlock is
-        /// raised while the old blacklist flag is still in place.
+        /// Copies a service snapshot; CanBlock is raised when either Status or CanBeBlackListed
+        /// changes.
         /// </summary>
         public void Set(ProcessImage process, ProcessStatus status)
         {

@@ -298,7 +298,8 @@ namespace ActiveProtectionClient.ViewModel
                 Logger.Trace($"Update added blacklist {image.Path}");
                 Processes.Add(newProcess);
             }
-            foreach (var image in white.Where(image => Processes.Count == 0 || !Processes.Any(process => process.Status == ProcessStatus.Trusted && process.Path == image.Path)))
+            // A path also in the black list already has its Blocked row, so it gets no Trusted one.
+            foreach (var image in white.Where(image => Processes.Count == 0 || !Processes.Any(process => process.Status != ProcessStatus.Suspicious && process.Path == image.Path)))
             {
                 var newProcess = new Process();
                 newProcess.Set(image, ProcessStatus.Trusted);

@@ -111,13 +111,13 @@ namespace ARPTray.DataBindings
 
                     return PluralForm.Many;
                 case "cs":
-                    // Uses the last two digits, so 101 is One and 102 is Few.
-                    if (number%100 == 1)
+                    // Only 1 is One and 2 to 4 are Few, so 101 and 102 are Many.
+                    if (number == 1)
                     {
                         return PluralForm.One;
                     }
 
-                    if ((number%100 >= 2) && (number%100 <= 4))
+                    if ((number >= 2) && (number <= 4))
                     {
                         return PluralForm.Few;
                     }

@@ -148,13 +148,14 @@ namespace ARPTray.ViewModel
         private void UpdateErrors()
         {
             RaisePropertyChanged(() => HasPasswordErrors);
-            foreach (var prop in _errorDictionary)
+            // Every field is announced, so one whose error was just removed is shown without it.
+            foreach (var prop in new[] { "Username", "SecurePassword", "FirstName", "LastName" })
             {
                 // The password error is published through HasPasswordErrors instead of
                 // ErrorsChanged.
-                if (prop.Key != "SecurePassword")
+                if (prop != "SecurePassword")
                 {
-                    ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(prop.Key));
+                    ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(prop));
                 }
             }
         }
@@ -179,10 +180,10 @@ namespace ARPTray.ViewModel
         {
             _errorDictionary.Clear();
 
-            // Both username checks write to the same key, so the later one overwrites the earlier.
-            // An empty name therefore ends up showing the invalid-username message.
+            // Both username checks write to the same key, so the format check runs only for a
+            // name that is not empty, and an empty name shows the empty-username message.
             CheckCondition(() => string.IsNullOrEmpty(Username), "Username", Resources.CreateAccountErrorEmptyUsername);
-            CheckCondition(() => !IsValidUsername(Username), "Username", Resources.LoginErrorInvalidUsername);
+            CheckCondition(() => !string.IsNullOrEmpty(Username) && !IsValidUsername(Username), "Username", Resources.LoginErrorInvalidUsername);
 
             var hasPassword = _securePassword != null && _securePassword.Length != 0;
             CheckCondition(() => !hasPassword, "SecurePassword", Resources.CreateAccountErrorEmptyPassword);
@@ -195,8 +196,7 @@ namespace ARPTray.ViewModel
             CheckCondition(() => String.IsNullOrEmpty(FirstName), "FirstName", Resources.CreateAccountErrorEmptyFirstName);
             CheckCondition(() => String.IsNullOrEmpty(LastName), "LastName", Resources.CreateAccountErrorEmptyLastName);
             
-            // After Clear, fields whose errors have disappeared get no ErrorsChanged event here.
-            // Only keys that are still present are announced.
+            // UpdateErrors announces every field, so those whose errors have disappeared too.
             UpdateErrors();
             return !HasErrors;
         }

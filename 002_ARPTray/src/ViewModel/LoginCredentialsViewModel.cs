@@ -119,12 +119,13 @@ public class LoginCredentialsViewModel : ViewModelBase, INotifyDataErrorInfo
     private void UpdateErrors()
     {
         RaisePropertyChanged(() => HasPasswordErrors);
-        foreach (var prop in _errorDictionary)
+        // Every field is announced, so one whose error was just removed is shown without it.
+        foreach (var prop in new[] { "Username", "SecurePassword" })
         {
             // The password error is signalled through HasPasswordErrors only.
-            if (prop.Key != "SecurePassword")
+            if (prop != "SecurePassword")
             {
-                ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(prop.Key));
+                ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(prop));
             }
         }
     }

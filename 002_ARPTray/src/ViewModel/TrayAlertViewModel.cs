@@ -47,7 +47,13 @@ namespace ARPTray.ViewModel
         {
             if (Alert != null)
             {
-                Application.Current.Dispatcher.Invoke(() => AlertView.Show());
+                // A self-defence window already shown gives way, and comes back once the threat
+                // alert is cleared.
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    _selfDefenceAlertView?.Hide();
+                    AlertView.Show();
+                });
             }
             else if (SelfDefenceAlert != null)
             {

@@ -202,6 +202,12 @@ namespace AccountClient.Service
                     return AccountResult.NotCreatedYet;
                 }
 
+                if (!response.IsSuccessStatusCode)
+                {
+                    Logger.Error($"Login result: 'AccountResult.InternalError'. Reason: '{request.RequestUri}' returned '{response.StatusCode}'");
+                    return AccountResult.InternalError;
+                }
+
                 var rawResponseResult = await response.Content.ReadAsStringAsync();
                 try
                 {
@@ -232,6 +238,12 @@ namespace AccountClient.Service
             TokenData tokenData;
             using (var idpResponse = await client.PostAsync(idpAddress, loginReq, token))
             {
+                if (!idpResponse.IsSuccessStatusCode)
+                {
+                    Logger.Error($"Login result: AccountResult.InternalError. Reason: '{idpAddress}' returned '{idpResponse.StatusCode}'");
+                    return AccountResult.InternalError;
+                }
+
                 var rawIdpResponseResult = await idpResponse.Content.ReadAsStringAsync();
                 try
                 {
@@ -508,7 +520,7 @@ namespace AccountClient.Service
             using (var stringContent = new StringContent(json))
             using (var response = await CommandClient.PutAsync("/api/apf/account/link", stringContent, token))
             {
-                var signedUrl = JsonConvert.DeserializeObject<LinkUrl>(await response.Content.ReadAsStringAsync());
+                var signedUrl = response.IsSuccessStatusCode ? JsonConvert.DeserializeObject<LinkUrl>(await response.Content.ReadAsStringAsync()) : null;
                 if (!string.IsNullOrWhiteSpace(signedUrl?.Link))
                 {
                     replyUri = new Uri(signedUrl.Link);

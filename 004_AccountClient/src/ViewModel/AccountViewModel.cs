@@ -25,12 +25,12 @@ namespace AccountClient.ViewModel
         private const string DefaultLink = "https://account.cloudvendor.example";
 
         /// <summary>
-        /// Only the minutes and seconds parts are written, so hours and days are dropped: 90
-        /// seconds gives "1m30s", but 1 hour 5 minutes gives "5m0s".
+        /// Written as whole minutes and seconds: 90 seconds gives "1m30s", and 1 hour 5 minutes
+        /// gives "65m0s".
         /// </summary>
         private string SerializeDuration(TimeSpan duration)
         {
-            return $"{duration.Minutes}m{duration.Seconds}s";
+            return $"{(int)duration.TotalMinutes}m{duration.Seconds}s";
         }
         private AccountState _state;
         public AccountState State
@@ -206,15 +206,29 @@ namespace AccountClient.ViewModel
             {
                 return _openAnyLinkCommand ?? (_openAnyLinkCommand = new RelayCommand<Uri>(async linkToSign =>
                 {
-                    Uri signedLink = await _loginService.SignLink(linkToSign, _cancellationToken.Token);
-                    // When signing fails the unsigned link is opened instead; errors from SignLink
-                    // or Process.Start are not caught here.
+                    Uri signedLink = null;
+                    try
+                    {
+                        signedLink = await _loginService.SignLink(linkToSign, _cancellationToken.Token);
+                    }
+                    catch(Exception e)
+                    {
+                        Logger.Error($"AccountViewModel: Open any link command: SignLink: {e}");
+                    }
+                    // When signing fails the unsigned link is opened instead.
                     if(signedLink == null || !signedLink.IsAbsoluteUri)
                     {
                         Logger.Debug($"Cannot sign link: '{linkToSign}'");
                         signedLink = linkToSign;
                     }
-                    Process.Start(signedLink.ToString());
+                    try
+                    {
+                        Process.Start(signedLink.ToString());
+                    }
+                    catch(Exception e)
+                    {
+                        Logger.Error($"AccountViewModel: Open any link command: {e}");
+                    }
                 }));
             }
         }

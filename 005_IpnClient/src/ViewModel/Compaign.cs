@@ -69,10 +69,14 @@ namespace IpnClient.ViewModel
                         // delete; the command then only toggles the busy flag.
                         if (!Settings.Default.DontDropCompaign && !_dontDelete)
                         { 
-                            // If this throws, the busy flag stays true and the command stays
-                            // disabled for this campaign.
-                            await _service.DeleteIpn(Id);
-                            _deleted();
+                            try
+                            {
+                                await _service.DeleteIpn(Id);
+                                _deleted();
+                            }
+                            catch (Exception) // logged by LoggingHandler; the campaign stays shown
+                            {
+                            }
                         }
                         IsDeleteCommandInProgress = false;
                     },

@@ -70,7 +70,8 @@ namespace IpnClient.ViewModel
                     {
                         var data_elem = exists.First();
                         // Only Compaign instances are updated in place; other ICompaign types keep
-                        // their old fields. These setters raise no change notification.
+                        // their old fields. These setters raise no change notification, so all of
+                        // the item's properties are announced afterwards.
                         var item = elem as Compaign;
                         if (item != null)
                         {
@@ -79,6 +80,7 @@ namespace IpnClient.ViewModel
                             item.ButtonText = data_elem.ButtonText;
                             item.Url = data_elem.Url;
                             item.Icon = GetIconTypeFromIndex(data_elem.Icon);
+                            item.RaisePropertyChanged(string.Empty);
                         }
                     }
                     else
@@ -120,22 +122,22 @@ namespace IpnClient.ViewModel
             }
         }
 
-        async Task PollingTask(bool fastStart)
+        async Task PollingTask(bool fastStart, CancellationToken token)
         {
             if (!fastStart)
             { 
                 // Cancellation during this delay throws out of the task before the loop starts.
-                await Task.Delay(IpnClient.Properties.Settings.Default.FirstPollTimeout, _cancellationToken.Token);
+                await Task.Delay(IpnClient.Properties.Settings.Default.FirstPollTimeout, token);
             }
 
-            while (!_cancellationToken.IsCancellationRequested)
+            while (!token.IsCancellationRequested)
             {
                 bool shortPoll = false;
                 try
                 {
                     // A null response, from a non-success status, clears the list through
                     // SetCompaigns.
-                    SetCompaigns(await _client.GetIpnCampaigns(Settings, _cancellationToken.Token));
+                    SetCompaigns(await _client.GetIpnCampaigns(Settings, token));
                 }
                 catch (IpnNotReadyException)
                 {
@@ -154,7 +156,7 @@ namespace IpnClient.ViewModel
 
                 // Cancellation here throws TaskCanceledException outside the try, ending the task
                 // as cancelled.
-                await Task.Delay(shortPoll ? IpnClient.Properties.Settings.Default.ShortPollingTimeout : IpnClient.Properties.Settings.Default.PollingTimeout , _cancellationToken.Token);
+                await Task.Delay(shortPoll ? IpnClient.Properties.Settings.Default.ShortPollingTimeout : IpnClient.Properties.Settings.Default.PollingTimeout , token);
             }
         }
 
@@ -167,9 +169,12 @@ namespace IpnClient.ViewModel
         private void StartPolling(bool fastStart)
         {
             _cancellationToken = new CancellationTokenSource();
+            // Each loop keeps the token of its own start, so a restart's new source does not
+            // keep the old loop going.
+            var token = _cancellationToken.Token;
             // StartNew with an async lambda yields a Task wrapping the inner task, so the stored
             // task completes when PollingTask first yields, not when polling ends.
-            _pollingTask = Task.Factory.StartNew(() => PollingTask(fastStart), _cancellationToken.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            _pollingTask = Task.Factory.StartNew(() => PollingTask(fastStart, token), token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
         public RelayCommand<bool> RestartPollingCommand

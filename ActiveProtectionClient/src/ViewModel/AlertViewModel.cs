@@ -31,7 +31,7 @@ namespace ActiveProtectionClient.ViewModel
 		private readonly CancellationTokenSource _cancellationToken = new CancellationTokenSource();
 		private BitmapImage _bitmapSrc;
 		private ObservableCollection<AffectedFileViewModel> _affectedFiles;
-		private int _succesfullyToRecoverCount;
+		private int _succesfullyRecoveredCount;
 		private AlertState _state;
 		private RecoveryStatus _restoreStatus;
 		private bool _rememberChoice;
@@ -238,8 +238,8 @@ namespace ActiveProtectionClient.ViewModel
 
 	    public int SuccesfullyRecoveredCount
 		{
-			get { return _succesfullyToRecoverCount; }
-			private set { Set(ref _succesfullyToRecoverCount, value); }
+			get { return _succesfullyRecoveredCount; }
+			private set { Set(ref _succesfullyRecoveredCount, value); }
 		}
 	    public AlertState State
 		{

@@ -57,7 +57,7 @@ namespace ActiveProtectionClient.ViewModel
 
 			// The polling task is started here and stops only through _cancellationToken, which
 			// Cleanup and the closing commands cancel.
-			var task = Task.Factory.StartNew(() => AlertStatusPollingTask(_cancellationToken.Token),
+			Task.Factory.StartNew(() => AlertStatusPollingTask(_cancellationToken.Token),
 				_cancellationToken.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 		}
 

@@ -87,7 +87,7 @@ namespace ActiveProtectionClient.REST
         public List<uint> ProcessIds;
 
         /// <summary>
-        /// The JSON key is "iterant"; the field name is kept as it stands.
+        /// The JSON key is "iterant"; the field name differs from it.
         /// </summary>
         [JsonProperty(PropertyName = "iterant")]
         public bool Interant;

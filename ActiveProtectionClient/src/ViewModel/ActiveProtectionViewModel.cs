@@ -253,7 +253,7 @@ namespace ActiveProtectionClient.ViewModel
 
                 switch (alertToDelete)
                 {
-                    case var _ when alertToDelete is REST.SelfDefense selfDefenceAlert:
+                    case REST.SelfDefense selfDefenceAlert:
                         Logger.Debug(
                             $"Delete selfDefence alert Id:{selfDefenceAlert.Id} Type:{selfDefenceAlert.EventType} ProcessName:{selfDefenceAlert.ProcessName} AffectedPath:{selfDefenceAlert.AffectedPath}");
                         break;

@@ -52,12 +52,12 @@ namespace AccountClient.Service
                                 ? Settings.Default.LoginPageTestUri
                                 : Settings.Default.LoginPageProdUri;
 
-            var rpcTempUri = useTestEnvironment
+            var rpcUriFormat = useTestEnvironment
                 ? Settings.Default.RpcTestUri
                 : Settings.Default.RpcProdUri;
 
-            _rpcV1Uri = string.Format(rpcTempUri, "1.1");
-            _rpcV3Uri = string.Format(rpcTempUri, "3.0");
+            _rpcV1Uri = string.Format(rpcUriFormat, "1.1");
+            _rpcV3Uri = string.Format(rpcUriFormat, "3.0");
         }
 
         static LoginService()
@@ -78,14 +78,14 @@ namespace AccountClient.Service
 
             var xmlResponse = new XmlDocument { XmlResolver = null };
             xmlResponse.LoadXml(await rpcResponse.Content.ReadAsStringAsync());
-            var dataType = xmlResponse.DocumentElement?.SelectSingleNode("Status");
+            var statusNode = xmlResponse.DocumentElement?.SelectSingleNode("Status");
 
-            if (dataType == null)
+            if (statusNode == null)
             {
                 return Tuple.Create(AccountResult.InternalError, xmlResponse);
             }
 
-            switch (dataType.InnerText.ToLower())
+            switch (statusNode.InnerText.ToLower())
             {
                 case "badcredentials":
                     return Tuple.Create(AccountResult.BadCredentials, xmlResponse);
@@ -109,12 +109,12 @@ namespace AccountClient.Service
                 return new Tuple<AccountResult, string>(commonResponse.Item1, "");
             }
 
-            var path = commonResponse.Item2?.DocumentElement?.SelectSingleNode(returnPath);
-            if (path == null)
+            var resultNode = commonResponse.Item2?.DocumentElement?.SelectSingleNode(returnPath);
+            if (resultNode == null)
             {
                 return Tuple.Create(AccountResult.InternalError, "");
             }
-            return Tuple.Create(AccountResult.Success, path.InnerText);
+            return Tuple.Create(AccountResult.Success, resultNode.InnerText);
         }
 
         private static async Task<Tuple<AccountResult, string>> ProcessRpcActivateResponse(HttpResponseMessage rpcResponse)
@@ -125,13 +125,13 @@ namespace AccountClient.Service
                 return new Tuple<AccountResult, string>(commonResponse.Item1, "");
             }
 
-            var xmlDataType = commonResponse.Item2?.DocumentElement?.SelectSingleNode("Data/PlatformAccountStatus");
-            if (xmlDataType == null)
+            var platformAccountStatus = commonResponse.Item2?.DocumentElement?.SelectSingleNode("Data/PlatformAccountStatus");
+            if (platformAccountStatus == null)
             {
                 return Tuple.Create(AccountResult.InternalError, "");
             }
 
-            switch (xmlDataType.InnerText.ToLower())
+            switch (platformAccountStatus.InnerText.ToLower())
             {
                 case "active":
                     return Tuple.Create(AccountResult.Success, "");
@@ -226,7 +226,7 @@ namespace AccountClient.Service
                 }
             }
 
-            var loginReq = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>
+            var tokenRequest = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>
                                          {
                                              new KeyValuePair<string, string>("grant_type", "password"),
                                              new KeyValuePair<string, string>("client_id", "backupAgent"),
@@ -236,7 +236,7 @@ namespace AccountClient.Service
 
             var idpAddress = loginData.ServerUrl + "/api/idp/v1/token";
             TokenData tokenData;
-            using (var idpResponse = await client.PostAsync(idpAddress, loginReq, token))
+            using (var idpResponse = await client.PostAsync(idpAddress, tokenRequest, token))
             {
                 if (!idpResponse.IsSuccessStatusCode)
                 {
@@ -328,18 +328,18 @@ namespace AccountClient.Service
 
             try
             {
-                using (var responseLogin = await LongPollClient.GetAsync($"/api/apf/account?timeout={timeout}&timestamp={_timestamp}", canceltoken))
+                using (var response = await LongPollClient.GetAsync($"/api/apf/account?timeout={timeout}&timestamp={_timestamp}", canceltoken))
                 {
-                    if (responseLogin.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
-                        info = JsonConvert.DeserializeObject<AccountInfo>(await responseLogin.Content.ReadAsStringAsync());
+                        info = JsonConvert.DeserializeObject<AccountInfo>(await response.Content.ReadAsStringAsync());
                         Logger.Debug($"/api/apf/account result received: {info.State} {info.Email}");
                     }
 
-                    mayRetry = responseLogin.StatusCode == HttpStatusCode.InternalServerError
-                               || responseLogin.StatusCode == HttpStatusCode.BadGateway
-                               || responseLogin.StatusCode == HttpStatusCode.ServiceUnavailable
-                               || responseLogin.StatusCode == HttpStatusCode.GatewayTimeout;
+                    mayRetry = response.StatusCode == HttpStatusCode.InternalServerError
+                               || response.StatusCode == HttpStatusCode.BadGateway
+                               || response.StatusCode == HttpStatusCode.ServiceUnavailable
+                               || response.StatusCode == HttpStatusCode.GatewayTimeout;
                 }
             }
             catch (TaskCanceledException e)

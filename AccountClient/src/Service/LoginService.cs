@@ -66,7 +66,7 @@ namespace AccountClient.Service
             LongPollClient.DefaultRequestHeaders.Connection.Add("Keep-Alive");
             LongPollClient.DefaultRequestHeaders.Accept.Clear();
             LongPollClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            LongPollClient.Timeout = TimeSpan.FromMilliseconds(-1);
+            LongPollClient.Timeout = Timeout.InfiniteTimeSpan;
         }
 
         private static async Task<Tuple<AccountResult, XmlDocument>> ProcessRpcCommonResponse(HttpResponseMessage rpcResponse)

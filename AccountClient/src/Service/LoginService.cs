@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Runtime.CompilerServices;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
@@ -17,13 +16,12 @@ using NLog;
 using Utils;
 using Newtonsoft.Json;
 using WebRedirection;
-using AccountClient;
 
 namespace AccountClient.Service
 {
     public class LoginService : ILoginService
     {
-        private static readonly Uri BaseUri = new Uri($"http://localhost:9110/");
+        private static readonly Uri BaseUri = new Uri("http://localhost:9110/");
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         private const string OriginHttpHeaderName = "Origin";

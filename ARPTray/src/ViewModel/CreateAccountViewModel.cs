@@ -216,7 +216,7 @@ public class CreateAccountViewModel : ViewModelBase, ICreateAccountViewModel
                                                                             Username = Credentials.Username,
                                                                             Password = Credentials.SecurePassword,
 
-                                                                            FirsName = Credentials.FirstName,
+                                                                            FirstName = Credentials.FirstName,
                                                                             LastName = Credentials.LastName,
                                                                             BusinessCustomer = Credentials.OrganizationType == OrganizationTypes.Business
                                                                         });

@@ -302,7 +302,7 @@ namespace AccountClient.ViewModel
                     LastOperationResult = AccountResult.Success;
                     // Same reset as in LoginCommand, so an unchanged result still notifies the
                     // bindings.
-                    LastOperationResult = await CreateAccount(data.Username, data.Password, data.FirsName,
+                    LastOperationResult = await CreateAccount(data.Username, data.Password, data.FirstName,
                         data.LastName, data.BusinessCustomer);
                     SetAccountStateByLoginState();
                 }));

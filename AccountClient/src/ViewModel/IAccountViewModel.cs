@@ -18,7 +18,7 @@ namespace AccountClient.ViewModel
     {
         public string Username { get; set; }
         public SecureString Password { get; set; }
-        public string FirsName { get; set; }
+        public string FirstName { get; set; }
         public string LastName { get; set; }
         public bool BusinessCustomer { get; set; }
     }

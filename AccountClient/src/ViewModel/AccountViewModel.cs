@@ -105,10 +105,10 @@ namespace AccountClient.ViewModel
             set { Set(ref _cloudType, value); }
         }
 
-        public AccountViewModel(QuotaPollSettings quotaPollSetting)
+        public AccountViewModel(QuotaPollSettings quotaPollSettings)
         {
             _loginService = SimpleIoc.Default.GetInstance<ILoginService>();
-            _quotaPollSettings = quotaPollSetting;
+            _quotaPollSettings = quotaPollSettings;
             // The poll loop starts as soon as the view model is built and runs on its own
             // long-running thread until Cleanup cancels the shared token.
             Task.Factory.StartNew(() => PollingTask(_cancellationToken.Token), _cancellationToken.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
@@ -396,7 +396,7 @@ namespace AccountClient.ViewModel
             }
         }
 
-        private static CloudTypeType ServcieStateToCloudType(REST.CloudTypeType cloudType)
+        private static CloudTypeType ServiceCloudTypeToCloudType(REST.CloudTypeType cloudType)
         {
             switch(cloudType)
             {
@@ -431,7 +431,7 @@ namespace AccountClient.ViewModel
                             // A quota counts as defined only after at least one successful quota
                             // update, meaning LastSuccess is set past DateTime.MinValue.
                             QuotaIsDefined = info.QuotaUpdated != null && info.QuotaUpdated.LastSuccess != DateTime.MinValue;
-                            CloudType = ServcieStateToCloudType(info.CloudType);
+                            CloudType = ServiceCloudTypeToCloudType(info.CloudType);
                         }
                         else
                         {

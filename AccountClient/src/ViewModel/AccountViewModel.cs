@@ -449,7 +449,7 @@ namespace AccountClient.ViewModel
                     {
                         Logger.Debug("AccountViewModel: PollingTask: null result - set empty state");
                         // A null poll result clears the account fields the same way a logout does,
-                        // then marks the account as Unavailable.
+                        // then marks the account state as Error.
                         SetEmptyState();
                         State = AccountState.Error;
                     }

@@ -33,7 +33,6 @@ namespace IpnClient.Service
         {
             Logger = NLog.LogManager.GetCurrentClassLogger();
             var uri = new Uri(Settings.Default.ServiceUri);
-            var credentialCache = CredentialCache.DefaultNetworkCredentials.GetCredential(uri, "NTLM");
             Client = new HttpClient(
                 new LoggingHandler(new WebRequestHandler { UseDefaultCredentials = true, UnsafeAuthenticatedConnectionSharing = true },
                 Logger, null));

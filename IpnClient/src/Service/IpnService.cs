@@ -68,14 +68,14 @@ namespace IpnClient.Service
         public async Task<IpnCompaign> GetIpn(UInt64 id, IpnSettings settings, CancellationToken token = default(CancellationToken))
         {
             // The path replaces any path in ServiceUri; only scheme, host and port are kept.
-            UriBuilder b = new UriBuilder(Settings.Default.ServiceUri)
+            UriBuilder builder = new UriBuilder(Settings.Default.ServiceUri)
             {
                 Path = $"/api/apf/campaigns/{id}",
                 Query = GetSettingParams(settings)
             };
             IpnCompaign data = null;
 
-            using (HttpResponseMessage response = await Client.GetAsync(b.Uri, token))
+            using (HttpResponseMessage response = await Client.GetAsync(builder.Uri, token))
             {
                 // Any non-success status yields null instead of an exception.
                 if (response.IsSuccessStatusCode)
@@ -90,13 +90,13 @@ namespace IpnClient.Service
 
         public async Task<List<IpnCompaign>> GetIpnCampaigns(IpnSettings settings, CancellationToken token = default(CancellationToken))
         {
-            UriBuilder b = new UriBuilder(Settings.Default.ServiceUri)
+            UriBuilder builder = new UriBuilder(Settings.Default.ServiceUri)
             {
                 Path = $"/api/apf/ipn/campaigns",
                 Query = GetSettingParams(settings)
             };
             
-            using (HttpResponseMessage response = await Client.GetAsync(b.Uri, token))
+            using (HttpResponseMessage response = await Client.GetAsync(builder.Uri, token))
             {
                 // 202 means the server is still preparing results; the caller retries sooner.
                 if (response.StatusCode == HttpStatusCode.Accepted)

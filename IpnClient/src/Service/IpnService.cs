@@ -55,11 +55,11 @@ namespace IpnClient.Service
             var query = HttpUtility.ParseQueryString(string.Empty);
             query.Add(new NameValueCollection
             {
-                ["major"] = $@"{settings.Build.Major}",
+                ["major"] = $"{settings.Build.Major}",
                 ["minor"] = $"{settings.Build.Minor}",
                 ["build"] = $"{settings.Build.Build}",
                 ["lang"] = $"{settings.Language}",
-                ["prepublish"] = settings.Prepublish ? $"1" : "0"
+                ["prepublish"] = settings.Prepublish ? "1" : "0"
             });
 
             return query.ToString();
@@ -92,7 +92,7 @@ namespace IpnClient.Service
         {
             UriBuilder builder = new UriBuilder(Settings.Default.ServiceUri)
             {
-                Path = $"/api/apf/ipn/campaigns",
+                Path = "/api/apf/ipn/campaigns",
                 Query = GetSettingParams(settings)
             };
             

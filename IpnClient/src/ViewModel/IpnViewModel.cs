@@ -163,7 +163,6 @@ namespace IpnClient.ViewModel
         private void StopPolling()
         {
             _cancellationToken?.Cancel();
-            return;
         }
 
         private void StartPolling(bool fastStart)

@@ -92,7 +92,7 @@ namespace IpnClient.ViewModel
                 // Adds server items whose Id is not shown yet; entries marked for removal still
                 // count here, which is harmless since their Ids are absent from data.
                 // A deleted campaign polls again at once, so the next notice or none is shown.
-                foreach (var add in data.Where(x => Compaigns.All(comp =>  comp.Id != x.Id)))
+                foreach (var add in data.Where(x => Compaigns.All(comp => comp.Id != x.Id)))
                 {
                     Compaigns.Add(new Compaign(_client, _settings.DontDeleteCampaigns, () => RestartPollingCommand.Execute(true)) { Id = add.Id, Title = add.Title, Text = add.Text, ButtonText = add.ButtonText, Url = add.Url, Icon = GetIconTypeFromIndex(add.Icon) });
                 }
@@ -156,7 +156,7 @@ namespace IpnClient.ViewModel
 
                 // Cancellation here throws TaskCanceledException outside the try, ending the task
                 // as cancelled.
-                await Task.Delay(shortPoll ? IpnClient.Properties.Settings.Default.ShortPollingTimeout : IpnClient.Properties.Settings.Default.PollingTimeout , token);
+                await Task.Delay(shortPoll ? IpnClient.Properties.Settings.Default.ShortPollingTimeout : IpnClient.Properties.Settings.Default.PollingTimeout, token);
             }
         }
 

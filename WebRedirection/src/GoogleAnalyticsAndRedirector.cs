@@ -113,15 +113,15 @@ namespace WebRedirection {
                 case LinkType.Feedback:
                     return GetUri(baseUri.Combine(Settings.Default.RedirectorFeedbackSuffix));
                 case LinkType.InApp:
-                    return (GetUri(baseUri.Combine(Settings.Default.RedirectorInappSuffix)));
+                    return GetUri(baseUri.Combine(Settings.Default.RedirectorInappSuffix));
                 case LinkType.ReleaseNotes:
-                    return (GetUri(baseUri.Combine(Settings.Default.RedirectorReleaseNotes)));
+                    return GetUri(baseUri.Combine(Settings.Default.RedirectorReleaseNotes));
                 case LinkType.Uninstall:
-                    return (GetUri(baseUri.Combine(Settings.Default.RedirectorUninstall)));
+                    return GetUri(baseUri.Combine(Settings.Default.RedirectorUninstall));
                 case LinkType.ServerRestriction:
-                    return (GetUri(baseUri.Combine(Settings.Default.RedirectorServiceRestriction)));
+                    return GetUri(baseUri.Combine(Settings.Default.RedirectorServiceRestriction));
                 case LinkType.PatentNotices:
-                    return (GetUri(baseUri.Combine(Settings.Default.RedirectorPatentNotices)));
+                    return GetUri(baseUri.Combine(Settings.Default.RedirectorPatentNotices));
                 case LinkType.ThirdPartyNotices:
                     return GetUri(baseUri.Combine(Settings.Default.RedirectorThirdPartyNotices));
                 case LinkType.ForgotPassword:

@@ -14,7 +14,7 @@ namespace ARPTray.ViewModel
         private RelayCommand _prevStepTutorialCommand;
 
         private bool _isActive = !Properties.Settings.Default.OnboardingSkipped;
-        private OnboardingStep _currentStep = (OnboardingStep)(Properties.Settings.Default.OnboardingSkipped ? 0 : 1);
+        private OnboardingStep _currentStep = Properties.Settings.Default.OnboardingSkipped ? OnboardingStep.None : OnboardingStep.MainStep;
 
         public IActiveProtectionViewModel ActiveProtection { get; } = new OnboardingActiveProtectionViewModel();
 

@@ -102,11 +102,11 @@ namespace ARPTray.ViewModel
                                 _notificationViewModel.HideNotification(NotificationType.Backup);
 
                                 // We need to cascade the update usage from the backup status to account VM backup usage.
-                                MainWindow mw = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault(w => w.IsVisible);
+                                MainWindow mainWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault(w => w.IsVisible);
                                 // The usage refresh only runs while a MainWindow is visible. If
                                 // the window is hidden or minimized to the tray, the query is
                                 // skipped.
-                                if (mw != null)
+                                if (mainWindow != null)
                                 {
                                     // We get better results by forcing the account view model to query
                                     _accountViewModel.UpdateUsageCommand.Execute(null);
@@ -500,7 +500,7 @@ namespace ARPTray.ViewModel
                                 break;
                         }
                     },
-                parammeter => true));
+                parameter => true));
 
         public RelayCommand MainPageNavigateCommand => 
             _mainPageNavigateCommand ??

@@ -21,7 +21,7 @@ namespace ARPTray.ViewModel
         private NotificationViewModel _notificationViewModel;
         private Visibility _dropPanelVisibility = Visibility.Collapsed;
         private RelayCommand _addFolderCommand;
-        private RelayCommand<BackupClient.ViewModel.BackupSelection> _editFolderCommand;
+        private RelayCommand<BackupClient.ViewModel.BackupSelection> _editSourceCommand;
 
         /// <summary>
         /// Created on first use and then reused, so show and hide calls act on the same instance.
@@ -93,8 +93,8 @@ namespace ARPTray.ViewModel
         /// Swaps a single existing source for a newly chosen folder. The dialog opens at the
         /// current path of that source.
         /// </summary>
-        public RelayCommand<BackupClient.ViewModel.BackupSelection> EditSourceCommand => _editFolderCommand ??
-                                                (_editFolderCommand = new RelayCommand<BackupClient.ViewModel.BackupSelection>(
+        public RelayCommand<BackupClient.ViewModel.BackupSelection> EditSourceCommand => _editSourceCommand ??
+                                                (_editSourceCommand = new RelayCommand<BackupClient.ViewModel.BackupSelection>(
                                                     selection =>
                                                     {
                                                         using (var openFolderDialog = new OpenFileDialogEx())

@@ -26,7 +26,7 @@ public class CreateAccountViewModel : ViewModelBase, ICreateAccountViewModel
     private RelayCommand _connectStateChangedCommand;
     private RelayCommand _disconnectStateChangedCommand;
     private RelayCommand _createAccountStartCommand;
-    private bool _isSigninInProgress;
+    private bool _isCreateAccountInProgress;
     private ProgressPopup _loadingView;
     private bool _loadingPopupOpened;
     private RelayCommand _updateProgressPopupCommand;
@@ -188,7 +188,7 @@ public class CreateAccountViewModel : ViewModelBase, ICreateAccountViewModel
                                                                 // Disables the command and the login navigation
                                                                 // while this runs. The finally block always resets
                                                                 // the flag, including on the early returns.
-                                                                IsSigninInProgress = true;
+                                                                IsCreateAccountInProgress = true;
                                                                 try
                                                                 {
                                                                     // While the account waits for e-mail confirmation,
@@ -224,24 +224,24 @@ public class CreateAccountViewModel : ViewModelBase, ICreateAccountViewModel
                                                                 }
                                                                 finally
                                                                 {
-                                                                    IsSigninInProgress = false;
+                                                                    IsCreateAccountInProgress = false;
                                                                 }
                                                             },
-                                                            () => !IsSigninInProgress));
+                                                            () => !IsCreateAccountInProgress));
         }
     }
 
-    private bool IsSigninInProgress
+    private bool IsCreateAccountInProgress
     {
         get
         {
-            return _isSigninInProgress;
+            return _isCreateAccountInProgress;
         }
 
         set
         {
             // Related commands are re-evaluated only when the flag really changes.
-            if (Set(ref _isSigninInProgress, value))
+            if (Set(ref _isCreateAccountInProgress, value))
             {
                 SimpleIoc.Default.GetInstance<IMainWindowModel>().LoginNavigateCommand.RaiseCanExecuteChanged();
                 CreateAccountStartCommand.RaiseCanExecuteChanged();

@@ -24,7 +24,7 @@ namespace ARPTray.ViewModel
 
 		private RelayCommand _connectStateChangedCommand;
 		private RelayCommand _disconnectStateChangedCommand;
-		private RelayCommand _loginCommand;
+		private RelayCommand _loginStartCommand;
 		private bool _isLoginInProgress;
 		private ProgressPopup _loadingView;
 		private bool _loadingPopupOpened;
@@ -157,8 +157,8 @@ namespace ARPTray.ViewModel
 		{
 			get
 			{
-				return _loginCommand
-						?? (_loginCommand = new RelayCommand(
+				return _loginStartCommand
+						?? (_loginStartCommand = new RelayCommand(
 																() =>
 																{
 																	// Blocks re-entry and the create-account navigation

@@ -21,13 +21,13 @@ namespace ARPTray.ViewModel
         public RelayCommand TurnOffCommand => null;
 
         /// <summary>
-        /// Pinned to Active so the tutorial always shows the protected state, whatever the real
+        /// Pinned to Enabled so the tutorial always shows the protected state, whatever the real
         /// service is doing.
         /// </summary>
         public ActiveProtectionState State => ActiveProtectionState.Enabled;
 
         /// <summary>
-        /// Kept consistent with State, which is always Active here.
+        /// Kept consistent with State, which is always Enabled here.
         /// </summary>
         public bool IsActive => true;
 

@@ -42,7 +42,7 @@ namespace ARPTray
                 // Any protection state other than NotDefined sends the window back to the
                 // overview.
                 if (args.PropertyName == "State" &&
-                    apViewModel.State != ActiveProtectionClient.ViewModel.ActiveProtectionState.NotDefined)
+                    apViewModel.State != ActiveProtectionState.NotDefined)
                 {
                     SimpleIoc.Default.GetInstance<IMainWindowModel>().MainPageNavigateCommand.Execute(null);
                 }

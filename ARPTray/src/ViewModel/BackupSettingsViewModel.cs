@@ -21,7 +21,7 @@ namespace ARPTray.ViewModel
         private NotificationViewModel _notificationViewModel;
         private Visibility _dropPanelVisibility = Visibility.Collapsed;
         private RelayCommand _addFolderCommand;
-        private RelayCommand<BackupClient.ViewModel.BackupSelection> _editSourceCommand;
+        private RelayCommand<BackupSelection> _editSourceCommand;
 
         /// <summary>
         /// Created on first use and then reused, so show and hide calls act on the same instance.
@@ -63,7 +63,7 @@ namespace ARPTray.ViewModel
                 var selectedPaths = new List<string>();
                 foreach (var folder in folders )
                 {
-                    if (BackupClient.ViewModel.BackupViewModel.IsPathValidForBackup(folder))
+                    if (BackupViewModel.IsPathValidForBackup(folder))
                     {
                         selectedPaths.Add(folder);
                     }
@@ -93,8 +93,8 @@ namespace ARPTray.ViewModel
         /// Swaps a single existing source for a newly chosen folder. The dialog opens at the
         /// current path of that source.
         /// </summary>
-        public RelayCommand<BackupClient.ViewModel.BackupSelection> EditSourceCommand => _editSourceCommand ??
-                                                (_editSourceCommand = new RelayCommand<BackupClient.ViewModel.BackupSelection>(
+        public RelayCommand<BackupSelection> EditSourceCommand => _editSourceCommand ??
+                                                (_editSourceCommand = new RelayCommand<BackupSelection>(
                                                     selection =>
                                                     {
                                                         using (var openFolderDialog = new OpenFileDialogEx())

@@ -61,7 +61,7 @@ namespace ARPTray.ViewModel
 
                 var removed = new List<string>();
                 var selectedPaths = new List<string>();
-                foreach (var folder in folders )
+                foreach (var folder in folders)
                 {
                     if (BackupViewModel.IsPathValidForBackup(folder))
                     {

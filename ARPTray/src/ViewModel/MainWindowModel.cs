@@ -307,7 +307,7 @@ namespace ARPTray.ViewModel
         {
             // The error is shown only when the last run reports an error. A finished backup with
             // no error info clears the backup notification.
-            if (_backupViewModel.BackupCompleteInfo!= null && _backupViewModel.BackupCompleteInfo.LastError != null)
+            if (_backupViewModel.BackupCompleteInfo != null && _backupViewModel.BackupCompleteInfo.LastError != null)
             {
                 _notificationViewModel.ShowNotification(NotificationType.Backup, FormatErrorText(_backupViewModel.BackupCompleteInfo.LastError));
             }

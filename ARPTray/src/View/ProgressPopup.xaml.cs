@@ -101,7 +101,7 @@ namespace ARPTray.View
                 return;
             }
             BoundOwnerPosition = true;
-            LocationChanged += CreateAccountProgressPopup_LocationChanged;
+            LocationChanged += ProgressPopup_LocationChanged;
         }
 
         private void UnBindFromOwnerPosition()
@@ -110,7 +110,7 @@ namespace ARPTray.View
             {
                 return;
             }
-            LocationChanged -= CreateAccountProgressPopup_LocationChanged;
+            LocationChanged -= ProgressPopup_LocationChanged;
             BoundOwnerPosition = false;
         }
 
@@ -119,7 +119,7 @@ namespace ARPTray.View
             if (Owner != null && !BoundOwnerVisibility)
             {
                 BoundOwnerVisibility = true;
-                Owner.IsVisibleChanged += CreateAccountProgressPopup_IsVisibleChanged;
+                Owner.IsVisibleChanged += Owner_IsVisibleChanged;
             }
         }
 
@@ -127,7 +127,7 @@ namespace ARPTray.View
         {
             if (Owner != null && BoundOwnerVisibility)
             {
-                Owner.IsVisibleChanged -= CreateAccountProgressPopup_IsVisibleChanged;
+                Owner.IsVisibleChanged -= Owner_IsVisibleChanged;
                 BoundOwnerVisibility = false;
             }
         }
@@ -136,13 +136,13 @@ namespace ARPTray.View
 
         #region Owner changes callbacks
 
-        private void CreateAccountProgressPopup_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void Owner_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Our owner changes its visibility. We should update ourselves too.
             UpdateVisibility();
         }
 
-        private void CreateAccountProgressPopup_LocationChanged(object sender, EventArgs e)
+        private void ProgressPopup_LocationChanged(object sender, EventArgs e)
         {
             if (Owner == null)
             {

@@ -12,13 +12,10 @@ namespace ARPTray.DataBindings
             Object value, Type targetType, Object parameter, CultureInfo culture
         )
         {
-            object o; 
-            o = value;  
-
             // Each call builds a new view instance, so a state change always swaps in a fresh
             // panel; any BackupState not listed falls to the empty panel.
-            if (o is BackupState b) {
-                switch (b) {
+            if (value is BackupState state) {
+                switch (state) {
                     case BackupState.Progress:
                         return new MainWindowBackupProgress();
                     case BackupState.Completed:

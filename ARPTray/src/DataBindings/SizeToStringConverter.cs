@@ -28,7 +28,7 @@ namespace ARPTray.DataBindings
 
             if (size >= Tb)
             {
-                // Example: 1,610,612,736 bytes gives "1.5" with the GB label; the number is
+                // Example: 1,649,267,441,664 bytes gives "1.5" with the TB label; the number is
                 // printed in the current culture.
                 return $"{System.Math.Round(size/(double)Tb, maximumFraction)} {Resources.SizeConverterTb}";
             }

@@ -1,5 +1,4 @@
 using System;
-using ARPTray.Annotations;
 using GalaSoft.MvvmLight;
 using LiveUpdate.Model;
 using LiveUpdate.ViewModel;

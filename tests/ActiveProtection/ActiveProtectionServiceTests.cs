@@ -62,7 +62,7 @@ namespace Tests.ActiveProtection
             {
                 var alerts = (await _client.GetAlerts(_none)).Where(alert => ids.Contains(alert.Id)).OrderBy(alert => alert.Id).ToList();
                 Assert.Equal(new[] { "ProcessAlert", "SelfDefense", "MbrProtectionAlert" }, alerts.Select(alert => alert.GetType().Name));
-                Assert.True(((ProcessAlert)alerts[0]).Interant);
+                Assert.True(((ProcessAlert)alerts[0]).Iterant);
                 Assert.Equal(SelfDefenseAlertType.MbrProtection, ((SelfDefense)alerts[1]).EventType);
 
                 var unknown = Raise("somethingElse");
@@ -95,7 +95,7 @@ namespace Tests.ActiveProtection
             var allowed = 0;
             try
             {
-                Assert.True((await _client.GetProcessImages(ProcessImageListType.Watched, _none)).Single(image => image.Path == path).Interant);
+                Assert.True((await _client.GetProcessImages(ProcessImageListType.Watched, _none)).Single(image => image.Path == path).Iterant);
                 Assert.True(await _client.ResolveAlert(blocked, AlertActionType.TerminateAndBlackList, _none));
                 Assert.Contains(path, await Paths(ProcessImageListType.Black));
                 Assert.DoesNotContain(path, await Paths(ProcessImageListType.Watched));

@@ -13,7 +13,7 @@ namespace ARPTray.DesignData
        
         public string Path { get; } = @"c:\some Path\Some Name.exe";
         public string Vendor { get; } = "asdasd";
-        public bool Interant { get; } = true;
+        public bool Iterant { get; } = true;
         public bool RememberChoice { get; set; } = true;
 
         /// <summary>

@@ -86,11 +86,8 @@ namespace ActiveProtectionClient.REST
         [JsonProperty(PropertyName = "pids")]
         public List<uint> ProcessIds;
 
-        /// <summary>
-        /// The JSON key is "iterant"; the field name differs from it.
-        /// </summary>
         [JsonProperty(PropertyName = "iterant")]
-        public bool Interant;
+        public bool Iterant;
 
         [JsonProperty(PropertyName = "path")]
         public string Path;

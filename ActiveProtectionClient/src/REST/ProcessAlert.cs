@@ -9,12 +9,8 @@ namespace ActiveProtectionClient.REST
     {
         [JsonProperty(PropertyName = "pid")]
         public uint ProcessId;
-        /// <summary>
-        /// The JSON key is "iterant"; the C# name differs and only the attribute ties them
-        /// together.
-        /// </summary>
         [JsonProperty(PropertyName = "iterant")]
-        public bool Interant;
+        public bool Iterant;
 
         [JsonProperty(PropertyName = "path")]
         public string Path;

@@ -51,7 +51,7 @@ namespace ActiveProtectionClient.ViewModel
 			_alertInfo = alertInfo;
 			// Remember-choice starts on only for iterant alerts that are not injections; the user
 			// can still change it before resolving.
-			RememberChoice = alertInfo.Interant && !alertInfo.IsInjection;
+			RememberChoice = alertInfo.Iterant && !alertInfo.IsInjection;
 
 			_iconClient = new HttpClient();
 
@@ -172,7 +172,7 @@ namespace ActiveProtectionClient.ViewModel
 		public int Id => _alertInfo.Id;
 		public string Path => _alertInfo.Path;
 		public string Vendor => _alertInfo.Vendor;
-		public bool Interant => _alertInfo.Interant;
+		public bool Iterant => _alertInfo.Iterant;
 		public bool IsCritical => _alertInfo.IsCritical;
 		public bool IsInjection => _alertInfo.IsInjection;
 

@@ -19,7 +19,7 @@ namespace ActiveProtectionClient.ViewModel
         int Id { get; }
         string Path { get; }
         string Vendor { get; }
-        bool Interant { get; }
+        bool Iterant { get; }
         bool IsCritical { get; }
         bool RememberChoice { get; }
         BitmapImage Icon { get; }

@@ -612,11 +612,11 @@ namespace AccountClient.Service
             requestParams.Add(new KeyValuePair<string, string>("Source", "APFree"));
 
             // generate md5 as it prescribed by a spec
-            var md5StrFormat = $"<RPC_SIGN_SECRET>#{action}";
+            var signedText = $"<RPC_SIGN_SECRET>#{action}";
             foreach (var p in requestParams)
             {
-                md5StrFormat += "#";
-                md5StrFormat += p.Value;
+                signedText += "#";
+                signedText += p.Value;
             }
 
             // form xml request
@@ -628,7 +628,7 @@ namespace AccountClient.Service
                     xmlWriter.WriteStartElement("RequestRPC");
                     xmlWriter.WriteAttributeString("version", "1.1");
                     xmlWriter.WriteElementString("Action", action);
-                    xmlWriter.WriteElementString("Sign", GetMd5(md5StrFormat));
+                    xmlWriter.WriteElementString("Sign", GetMd5(signedText));
                     xmlWriter.WriteStartElement("Data");
                     foreach (var p in requestParams)
                     {
